@@ -1,0 +1,10 @@
+using Quarovan.Stability;
+
+namespace Quarovan.Stability
+{
+    public interface ISlidingCurveValidator
+    {
+        bool IsValid(SlidingCurve slidingCurve);
+        bool SlicesMustBeFilled();
+    }
+}
