@@ -58,7 +58,7 @@ namespace Quarovan.Stability.Calculation2
                             slice.PGrens = interpolationArea.PGrens;
                         }
                         break;
-                    case ShearStrengthModel.SuTableMin:
+                    case ShearStrengthModel.ConstantPreOverburdenPressure:
                         {
                             slice.Cohesion = interpolationArea.Su * multiplicationFactor;
                             slice.Phi = 0;

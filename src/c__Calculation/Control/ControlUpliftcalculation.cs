@@ -99,11 +99,11 @@ namespace Quarovan.Stability.Calculation2
 
             rightGridPassive = slipPlaneUpliftVan.SlipPlaneRightGrid;
 
-            if (stabilityModel.SlipPlaneUpliftVan.SlipCircleTangentLine.IsAutomaticAtBoundaries())
+            if (stabilityModel.SlipPlaneUpliftVan.SlipPlaneTangentLine.IsAutomaticAtBoundaries())
             {
-                for (int i = 0; i < slipPlaneUpliftVan.SlipCircleTangentLine.BoundaryHeights.Count; i++)
+                for (int i = 0; i < slipPlaneUpliftVan.SlipPlaneTangentLine.BoundaryHeights.Count; i++)
                 {
-                    tangentLevels.Add(slipPlaneUpliftVan.SlipCircleTangentLine.BoundaryHeights[i].Height);
+                    tangentLevels.Add(slipPlaneUpliftVan.SlipPlaneTangentLine.BoundaryHeights[i].Height);
                 }
             }
             else

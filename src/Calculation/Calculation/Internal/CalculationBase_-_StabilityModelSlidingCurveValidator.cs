@@ -53,8 +53,8 @@ namespace Quarovan.Stability.Calculation2
                 return false;
             }
 
-            bool isPointLeftValid = slidingCurve.LeftPoint.X >= this.stabilityModel.Geometry.Left;
-            bool isPointRightValid = slidingCurve.RightPoint.X <= this.stabilityModel.Geometry.Right;
+            bool isPointLeftValid = slidingCurve.LeftPoint.X >= this.stabilityModel.GeometryData.Left;
+            bool isPointRightValid = slidingCurve.RightPoint.X <= this.stabilityModel.GeometryData.Right;
             return isPointLeftValid && isPointRightValid;
         }
 

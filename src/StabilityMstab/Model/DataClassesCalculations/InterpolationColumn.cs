@@ -394,7 +394,7 @@ namespace Quarovan.Stability.Calculation2
 
                 foreach (UniformLoad currentUniformLoad in uniformLoads)
                 {
-                    if (currentUniformLoad.LoadType == UniformLoad.LoadTypeEnum.Surface)
+                    if (currentUniformLoad.LoadType == UniformLoad.LoadTypeEnum.Permanent)
                     {
                         if ((currentUniformLoad.XStart < xCenter) && (currentUniformLoad.XEnd > xCenter))
                         {

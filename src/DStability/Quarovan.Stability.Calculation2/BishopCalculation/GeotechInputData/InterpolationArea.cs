@@ -22,7 +22,7 @@ namespace Quarovan.Stability.Calculation2
         private InterpolationPoint bottomRightPoint;
         private double cohesion;
         private double dilatancy;
-        private DilatancyType dilatancyType = DilatancyType.Level1;
+        private DilatancyType dilatancyType = DilatancyType.Normal;
         private double effectiveStress;
         private double helpZBottomLeft;
         private double helpZBottomRight;
@@ -456,7 +456,7 @@ namespace Quarovan.Stability.Calculation2
                             interBottomLeft * bottomLeftPoint.PreLoadStress + interBottomRight * bottomRightPoint.PreLoadStress;
             if (ShearStrenghModel == ShearStrengthModel.ConstantPreOverburdenPressure)
                 Su = DetermineUndrainedShearStrengthValueFromPop();
-            if (ShearStrenghModel == ShearStrengthModel.SuTablePreOverburdenPressure)
+            if (ShearStrenghModel == ShearStrengthModel.SuTable)
             {
                 double value1 = BottomLayerArea.BottomRightPoint.SuMeasured * horizontalInterpolationFactor + BottomLayerArea.BottomLeftPoint.SuMeasured * (1 - horizontalInterpolationFactor);
                 double coord1 = BottomLayerArea.BottomRightPoint.ZCoordinate * horizontalInterpolationFactor + BottomLayerArea.BottomLeftPoint.ZCoordinate* (1 - horizontalInterpolationFactor);

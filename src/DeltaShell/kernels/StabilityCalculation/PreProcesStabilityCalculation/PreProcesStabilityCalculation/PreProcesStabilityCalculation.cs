@@ -908,7 +908,7 @@ namespace Quarovan.Stability.Calculation2
                 }
                 else
                 {
-                    LogMessage message = new LogMessage(LogMessageType.Info, this, string.Format(LocalizationManager.GetTranslatedText(typeof(PreProcesStabilityCalculation), "NotAbleToFindInWhichAreaTheFollowingPreconsolidationStressPointIsSituated")) + ": X = " + preconStress.X + ", Z = " + preconStress.Z);
+                    LogMessage message = new LogMessage(LogMessageType.Information, this, string.Format(LocalizationManager.GetTranslatedText(typeof(PreProcesStabilityCalculation), "NotAbleToFindInWhichAreaTheFollowingPreconsolidationStressPointIsSituated")) + ": X = " + preconStress.X + ", Z = " + preconStress.Z);
                     if (LogManager.Messages.All(m => m.Message != message.Message))
                     {
                         LogManager.Add(message);

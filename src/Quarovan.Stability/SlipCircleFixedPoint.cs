@@ -1,0 +1,9 @@
+namespace Quarovan.Stability
+{
+    /// <summary>
+    /// A point that all slip circles pass through.
+    /// </summary>
+    public class SlipCircleFixedPoint
+    {
+    }
+}
