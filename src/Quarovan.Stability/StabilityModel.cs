@@ -5,7 +5,9 @@ using Quarovan.Geotechnics;
 using Quarovan.Geotechnics.Consolidation;
 using Quarovan.Geotechnics.Soils;
 using Quarovan.Geotechnics.SurfaceLines;
+using Quarovan.Geotechnics.WaternetCreator;
 using Quarovan.Mathematics;
+using Quarovan.Stability.Calculation2.Levenberg;
 
 namespace Quarovan.Stability
 {
@@ -15,6 +17,11 @@ namespace Quarovan.Stability
     /// </summary>
     public class StabilityModel
     {
+        /// <summary>
+        /// The slip planes that had no points of their own: UpdateAutomaticDefinitions fills them.
+        /// </summary>
+        private readonly List<SlipPlane> automaticSlipPlanes = new List<SlipPlane>();
+
         #region Geometry, soil and water
 
         public SoilProfile2D SoilProfile { get; set; } = new SoilProfile2D();
@@ -30,6 +37,11 @@ namespace Quarovan.Stability
         public List<MultiplicationFactorOnCPhiForUplift> MultiplicationFactorsCPhiForUpliftList { get; } = new List<MultiplicationFactorOnCPhiForUplift>();
 
         public double PreconsolidationStressModelFactor { get; set; } = 1;
+
+        /// <summary>
+        /// The hydraulic conditions: a river level set here is put on the phreatic line.
+        /// </summary>
+        public Location Location { get; set; }
 
         /// <summary>
         /// The extent of the soil profile and the surface line.
@@ -96,6 +108,8 @@ namespace Quarovan.Stability
 
         public GeneticAlgorithmOptions GeneticAlgorithmOptions { get; } = new GeneticAlgorithmOptions();
 
+        public LevenbergMarquardtOptions LevenbergMarquardtOptions { get; } = new LevenbergMarquardtOptions();
+
         /// <summary>
         /// Calculate only the given MinimumSafetyCurve instead of searching.
         /// </summary>
@@ -116,5 +130,51 @@ namespace Quarovan.Stability
         }
 
         #endregion
+
+        /// <summary>
+        /// Brings the definitions that follow from the input up to date: the river level of the location on the
+        /// phreatic line riverward of the dike top, and the automatic Spencer slip plane for the slip plane position.
+        /// </summary>
+        public void UpdateAutomaticDefinitions()
+        {
+            CharacteristicPointSet characteristicPoints = SurfaceLine2.CharacteristicPoints;
+            GeometryPointString phreaticLine = GeotechnicsData.CurrentWaternet.PhreaticLine;
+            if (Location != null && !double.IsNaN(Location.WaterLevelRiver) && phreaticLine != null)
+            {
+                double xRiver = characteristicPoints.GetGeometryPoint(CharacteristicPointType.DikeTopAtRiver).X;
+                foreach (GeometryPoint point in phreaticLine.Points.Where(p => p.X <= xRiver))
+                {
+                    point.Z = Location.WaterLevelRiver;
+                }
+            }
+
+            automaticSlipPlanes.AddRange(SlipPlanes.Where(p => p.Points.Count == 0));
+            foreach (SlipPlane slipPlane in automaticSlipPlanes.Where(p => SlipPlanes.Contains(p)))
+            {
+                FillAutomaticSlipPlane(slipPlane);
+            }
+        }
+
+        /// <summary>
+        /// From the surface at the polder side of the dike top down at 45 degrees to the top (High) or bottom (Low)
+        /// tangent line of Uplift-Van, along it to at least the polder toe, and up at 45 degrees to the surface.
+        /// </summary>
+        private void FillAutomaticSlipPlane(SlipPlane slipPlane)
+        {
+            GeometryPointString surface = SurfaceLine2.Geometry;
+            SlipCircleTangentLine tangentLine = SlipPlaneUpliftVan.SlipPlaneTangentLine;
+            double level = SlipPlanePosition == SlipPlanePosition.High ? tangentLine.TangentLineZTop : tangentLine.TangentLineZBottom;
+            double xTop = SurfaceLine2.CharacteristicPoints.GetGeometryPoint(CharacteristicPointType.DikeTopAtPolder).X;
+            double xToe = SurfaceLine2.CharacteristicPoints.GetGeometryPoint(CharacteristicPointType.DikeToeAtPolder).X;
+
+            double x1 = xTop + (surface.GetZAtX(xTop) - level);
+            double x2 = System.Math.Max(x1, xToe);
+            double x3 = x2 + (surface.GetZAtX(x2) - level);
+            slipPlane.Points.Clear();
+            slipPlane.Points.Add(new GeometryPoint(xTop, 0, surface.GetZAtX(xTop)));
+            slipPlane.Points.Add(new GeometryPoint(x1, 0, level));
+            slipPlane.Points.Add(new GeometryPoint(x2, 0, level));
+            slipPlane.Points.Add(new GeometryPoint(x3, 0, surface.GetZAtX(x3)));
+        }
     }
 }

@@ -124,7 +124,7 @@ namespace Quarovan.Stability.Calculation2
                 {
                     switch (calculationSequence[i])
                     {
-                        case SearchAlgorithm.Levenberg:
+                        case SearchAlgorithm.LocalMinimization:
                             isLMCalculation = true;
 
                             // if a Genetic algorithm has been calculated before use this as input
@@ -139,7 +139,7 @@ namespace Quarovan.Stability.Calculation2
                             levenbergMarquardtExtreme.Calculation();
 
                             break;
-                        case SearchAlgorithm.Genetic:
+                        case SearchAlgorithm.GeneticAlgorithm:
                             isLMCalculation = false;
 
                             geneticAlgorithm.Calculation();

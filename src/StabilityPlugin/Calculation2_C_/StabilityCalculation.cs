@@ -98,7 +98,7 @@ namespace Quarovan.Stability.Calculation2
 
                 if (stabilityModel.MinimumSafetyCurve == null && stabilityModel.ResultSlidingCurve.SafetyFactor == Double.MaxValue)
                 {
-                    LogMessage logMesage = new LogMessage(LogMessageType.ERROR, this, LocalizationManager.GetTranslatedText(this, "NoValidSlipCircles"));
+                    LogMessage logMesage = new LogMessage(LogMessageType.Error, this, LocalizationManager.GetTranslatedText(this, "NoValidSlipCircles"));
                     LogManager.Add(logMesage);
                     return CalculationResult.Error;
                 }
