@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using Quarovan.Geometry;
+using Quarovan.Geotechnics.WaternetCreator;
 using Quarovan.Mathematics;
 using Quarovan.Stability.Calculation2;
 using Quarovan.Standard.Logging;
@@ -15,7 +16,8 @@ namespace Quarovan.Stability.Example
     {
         private const string Usage =
             "usage: example bishop|bishopbeaufort|upliftvan|spencer grid|grid-moves|genetic|lm|genetic+lm [forbid x1 z1 x2 z2]\n" +
-            "       example bishop circle x z radius";
+            "       example bishop circle x z radius\n" +
+            "       example assess bishop|upliftvan|spencer|spencerupliftvan [river level]";
 
         public static int Main(string[] args)
         {
@@ -23,6 +25,10 @@ namespace Quarovan.Stability.Example
             {
                 Console.WriteLine(Usage);
                 return 2;
+            }
+            if (args[0] == "assess")
+            {
+                return Assess(args);
             }
             StabilityModel model = ExampleDike.Create();
             model.ModelOption = ParseModel(args[0]);
@@ -47,6 +53,37 @@ namespace Quarovan.Stability.Example
             Console.WriteLine("{0} {1}: {2}", args[0], args[1], result);
             Print(model.MinimumSafetyCurve);
             foreach (LogMessage message in LogManager.Messages)
+            {
+                Console.WriteLine("log: " + message.Message);
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// The host's part: hands the dike location to the assessment plug-in and prints what it returns.
+        /// The model has no slip planes of its own, so that Spencer uses the plug-in's automatic plane.
+        /// </summary>
+        private static int Assess(string[] args)
+        {
+            StabilityModel model = ExampleDike.Create();
+            model.SlipPlanes.Clear();
+            var locationInfo = new StabilityDikeLocationInfo
+            {
+                StabilityModel = model,
+                Location = new Location(),
+                StabilityMethod = (StabilityMethod)Enum.Parse(typeof(StabilityMethod), args[1], true),
+                AllowedFailureProbability = 1.0
+            };
+            if (args.Length > 2)
+            {
+                locationInfo.DikeLocation.AssessmentLevel = Number(args[2]);
+            }
+
+            var result = (StabilityAssessmentCalculationResult)new StabilityInwardsCalculation().Execute(locationInfo);
+            Console.WriteLine("assess {0}: calculated {1}, factor of safety {2:F3}, approved {3}", locationInfo.StabilityMethod,
+                              result.Calculated, result.FactorOfSafety, result.Approved);
+            Print(result.Curve);
+            foreach (LogMessage message in result.Messages)
             {
                 Console.WriteLine("log: " + message.Message);
             }

@@ -110,8 +110,8 @@ namespace Quarovan.Stability.Calculation2
         {
             locationInfo.StabilityModel.CalculationModel = CalculationModel.Rigid;
             locationInfo.StabilityModel.GridOrientation = GridOrientation.ParallelToSlope;
-            locationInfo.StabilityModel.ModelOption = ModelOptions.OptionB;
-            locationInfo.StabilityModel.SearchAlgorithm = SearchAlgorithm.CentersAndTangent;
+            locationInfo.StabilityModel.ModelOption = ModelOptions.PiezometricLine;
+            locationInfo.StabilityModel.SearchAlgorithm = SearchAlgorithm.ControlRoom;
         }
 
         private SlidingCurve RunBishop(StabilityDikeLocationInfo locationInfo)
@@ -129,8 +129,8 @@ namespace Quarovan.Stability.Calculation2
         {
             locationInfo.StabilityModel.CalculationModel = CalculationModel.Rigid;
             locationInfo.StabilityModel.GridOrientation = GridOrientation.ParallelToSlope;
-            locationInfo.StabilityModel.ModelOption = ModelOptions.OptionA;
-            locationInfo.StabilityModel.SearchAlgorithm = SearchAlgorithm.CentersAndTangent;
+            locationInfo.StabilityModel.ModelOption = ModelOptions.Bishop;
+            locationInfo.StabilityModel.SearchAlgorithm = SearchAlgorithm.ControlRoom;
         }
 
         private SlidingCurve RunSpencerUpliftVan(StabilityDikeLocationInfo stabilityDikeLocationInfo)
@@ -182,7 +182,7 @@ namespace Quarovan.Stability.Calculation2
             locationInfo.StabilityModel.CalculationModel = CalculationModel.Rigid;
             locationInfo.StabilityModel.GridOrientation = GridOrientation.ParallelToSlope;
             locationInfo.StabilityModel.ModelOption = ModelOptions.Spencer;
-            locationInfo.StabilityModel.SearchAlgorithm = SearchAlgorithm.DynamicProgramming;
+            locationInfo.StabilityModel.SearchAlgorithm = SearchAlgorithm.GeneticAlgorithm;
 
             if (!locationInfo.StabilityModel.SlipPlanes.Any())
             {
