@@ -29,8 +29,8 @@ namespace Quarovan.Stability.Tests
                 case "min length": model.SlipPlaneConstraints.SlipPlaneMinLength = 30; break;
                 case "entry min": model.SlipPlaneConstraints.XEntryMin = 29; break;
                 case "entry max": model.SlipPlaneConstraints.XEntryMax = 28; break;
-                case "forbidden line crossed": ExampleLine(line, 40, -3, 40, 2); break;
-                case "forbidden line beside": ExampleLine(line, 55, -3, 55, 2); break;
+                case "forbidden line crossed": Example.ExampleDike.AddPoints(line, 40, -3, 40, 2); break;
+                case "forbidden line beside": Example.ExampleDike.AddPoints(line, 55, -3, 55, 2); break;
             }
             if (line.Points.Count > 0)
             {
@@ -51,11 +51,6 @@ namespace Quarovan.Stability.Tests
             plane.SpencerSlipPlane.AddRange(new[] { new Point2D(31, 6), new Point2D(40, -1), new Point2D(38, -2), new Point2D(55, 0) });
 
             Assert.Equal(double.MaxValue, Dike.Factor(model, plane));
-        }
-
-        private static void ExampleLine(GeometryPointString line, double x1, double z1, double x2, double z2)
-        {
-            Example.ExampleDike.AddPoints(line, x1, z1, x2, z2);
         }
     }
 }
