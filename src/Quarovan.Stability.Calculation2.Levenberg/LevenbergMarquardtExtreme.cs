@@ -12,6 +12,11 @@ namespace Quarovan.Stability.Calculation2.Levenberg
         private TBounds[] bounds = new TBounds[0];
         private double[] parameters = new double[0];
 
+        public LevenbergMarquardtExtreme()
+        {
+            LevenbergMarquardtOptions = new LevenbergMarquardtOptions();
+        }
+
         #region Properties
 
         public IExtremeCalculation LevenbergMarquardtCalculation { get; set; }
@@ -28,17 +33,17 @@ namespace Quarovan.Stability.Calculation2.Levenberg
 
         public int VariableCount { get; set; }
 
-        public int IterationCount { get; set; } = 100;
+        public int IterationCount { get; set; }
 
-        public double Shift { get; set; } = 0.01;
+        public double Shift { get; set; }
 
-        public double DriftGrant { get; set; } = 0.01;
+        public double DriftGrant { get; set; }
 
-        public double LambdaLower { get; set; } = 1.0;
+        public double LambdaLower { get; set; }
 
-        public double LambdaUpper { get; set; } = 4096.0;
+        public double LambdaUpper { get; set; }
 
-        public double LambdaBoost { get; set; } = 4;
+        public double LambdaBoost { get; set; }
 
         /// <summary>
         /// The start point of the search, and its result after Calculation.
