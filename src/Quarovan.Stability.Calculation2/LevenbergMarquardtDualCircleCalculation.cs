@@ -5,13 +5,15 @@ namespace Quarovan.Stability.Calculation2
 {
     /// <summary>
     /// Searches the Uplift-Van slip plane with the lowest factor of safety by Levenberg-Marquardt over both centres
-    /// (within their grids) and the tangent level (within the tangent lines).
+    /// (within their grids) and the tangent level (within the tangent lines); with ControlAndLocalMinimization it
+    /// starts from the minimum of the grid search.
     /// </summary>
     public class LevenbergMarquardtDualCircleCalculation : SlidingCurvesProcessor, IExtremeCalculation
     {
         private readonly LevenbergMarquardtExtreme levenbergMarquardtExtreme = new LevenbergMarquardtExtreme();
         private readonly SlipPlaneUpliftVan slipPlaneUpliftVan;
         private SlidingCurve minimumSlidingCurve;
+        private ControlUpliftcalculation controlCalculation;
 
         public LevenbergMarquardtDualCircleCalculation(StabilityModel stabilityModel)
         {
@@ -34,11 +36,32 @@ namespace Quarovan.Stability.Calculation2
             levenbergMarquardtExtreme.SetBounds(3, new TBounds(rightGridPassive.GridZBottom, rightGridPassive.GridZTop - rightGridPassive.GridZBottom));
             levenbergMarquardtExtreme.SetBounds(4, new TBounds(slipCircleTangentLine.TangentLineZBottom, slipCircleTangentLine.TangentLineZTop - slipCircleTangentLine.TangentLineZBottom));
             levenbergMarquardtExtreme.LevenbergMarquardtCalculation = this;
+
+            if (stabilityModel.SearchAlgorithm == SearchAlgorithm.ControlAndLocalMinimization)
+            {
+                controlCalculation = new ControlUpliftcalculation();
+                controlCalculation.Initialize(stabilityModel);
+            }
         }
 
         public override SlidingCurve Calculate()
         {
             minimumSlidingCurve = null;
+            if (controlCalculation != null)
+            {
+                controlCalculation.Calculation = Calculation;
+                controlCalculation.SlidingCurveValidators.Clear();
+                controlCalculation.SlidingCurveValidators.AddRange(SlidingCurveValidators);
+                var gridMinimum = (SlidingDualCircle)controlCalculation.Calculate();
+                if (gridMinimum != null)
+                {
+                    levenbergMarquardtExtreme.Parameters[0] = gridMinimum.ActiveCircle.X;
+                    levenbergMarquardtExtreme.Parameters[1] = gridMinimum.ActiveCircle.Y;
+                    levenbergMarquardtExtreme.Parameters[2] = gridMinimum.PassiveCircle.X;
+                    levenbergMarquardtExtreme.Parameters[3] = gridMinimum.PassiveCircle.Y;
+                    levenbergMarquardtExtreme.Parameters[4] = gridMinimum.TangentLine;
+                }
+            }
             levenbergMarquardtExtreme.Calculation();
             return minimumSlidingCurve;
         }

@@ -5,7 +5,8 @@ namespace Quarovan.Stability.Calculation2
 {
     /// <summary>
     /// Searches the Bishop circle with the lowest factor of safety by Levenberg-Marquardt over the centre
-    /// (within the grid) and the tangent level (within the tangent lines).
+    /// (within the grid) and the tangent level (within the tangent lines); with ControlAndLocalMinimization it
+    /// starts from the minimum of the grid search.
     /// </summary>
     public class LevenbergMarquardtSingleCircleCalculation : SlidingCurvesProcessor, IExtremeCalculation
     {
@@ -13,6 +14,7 @@ namespace Quarovan.Stability.Calculation2
         private readonly SlipCircleGrid calculationgrid;
         private readonly SlipCircleTangentLine tangentLine;
         private SlidingCircle minimumSlidingCurve;
+        private ControlBishopCalculation controlCalculation;
 
         public LevenbergMarquardtSingleCircleCalculation(SlipCircle slipCircle)
         {
@@ -31,11 +33,30 @@ namespace Quarovan.Stability.Calculation2
             levenbergMarquardtExtreme.SetBounds(1, new TBounds(calculationgrid.GridZBottom, calculationgrid.GridZTop - calculationgrid.GridZBottom));
             levenbergMarquardtExtreme.SetBounds(2, new TBounds(tangentLine.TangentLineZBottom, tangentLine.TangentLineZTop - tangentLine.TangentLineZBottom));
             levenbergMarquardtExtreme.LevenbergMarquardtCalculation = this;
+
+            if (stabilityModel.SearchAlgorithm == SearchAlgorithm.ControlAndLocalMinimization)
+            {
+                controlCalculation = new ControlBishopCalculation(stabilityModel.SlipCircle);
+                controlCalculation.Initialize(stabilityModel);
+            }
         }
 
         public override SlidingCurve Calculate()
         {
             minimumSlidingCurve = null;
+            if (controlCalculation != null)
+            {
+                controlCalculation.Calculation = Calculation;
+                controlCalculation.SlidingCurveValidators.Clear();
+                controlCalculation.SlidingCurveValidators.AddRange(SlidingCurveValidators);
+                var gridMinimum = (SlidingCircle)controlCalculation.Calculate();
+                if (gridMinimum != null)
+                {
+                    levenbergMarquardtExtreme.Parameters[0] = gridMinimum.Center.X;
+                    levenbergMarquardtExtreme.Parameters[1] = gridMinimum.Center.Y;
+                    levenbergMarquardtExtreme.Parameters[2] = gridMinimum.Center.Y - gridMinimum.Radius;
+                }
+            }
             levenbergMarquardtExtreme.Calculation();
             return minimumSlidingCurve;
         }

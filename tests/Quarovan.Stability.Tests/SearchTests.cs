@@ -46,7 +46,6 @@ namespace Quarovan.Stability.Tests
         [Theory]
         [InlineData(SearchAlgorithm.GeneticAlgorithm)]
         [InlineData(SearchAlgorithm.LocalMinimization)]
-        [InlineData(SearchAlgorithm.ControlAndLocalMinimization)]
         public void BishopSearchComesToTheGridMinimum(SearchAlgorithm searchAlgorithm)
         {
             double grid = Search(ModelOptions.Bishop, SearchAlgorithm.ControlRoom).SafetyFactor;
@@ -56,6 +55,16 @@ namespace Quarovan.Stability.Tests
             Assert.InRange(found.SafetyFactor, 0.5, grid + 0.01);
             Assert.InRange(found.Center.X, 34, 46);
             Assert.InRange(found.Center.Y - found.Radius, -4, 0);
+        }
+
+        [Theory]
+        [InlineData(ModelOptions.Bishop)]
+        [InlineData(ModelOptions.PiezometricLine)]
+        public void ControlAndLocalMinimizationIsNoHigherThanTheGridSearch(ModelOptions modelOption)
+        {
+            double grid = Search(modelOption, SearchAlgorithm.ControlRoom).SafetyFactor;
+
+            Assert.InRange(Search(modelOption, SearchAlgorithm.ControlAndLocalMinimization).SafetyFactor, 0.5, grid);
         }
 
         [Fact]
