@@ -729,7 +729,7 @@ namespace Quarovan.Stability.Calculation2
                 {
                     if (upliftFactor < sortedMultiplicationList[i].UpliftFactor)
                     {
-                        if (upliftFactor > sortedMultiplicationList[i - 1].UpliftFactor)
+                        if (upliftFactor >= sortedMultiplicationList[i - 1].UpliftFactor)
                         {
                             double UpliftFactor1 = sortedMultiplicationList[i - 1].UpliftFactor;
                             double UpliftFactor2 = sortedMultiplicationList[i].UpliftFactor;
