@@ -70,18 +70,32 @@ namespace Quarovan.Geotechnics.Soils
     {
         public List<SoilLayer2D> Surfaces { get; } = new List<SoilLayer2D>();
 
+        private const double sideOffset = 1e-6;
+
         /// <summary>
-        /// The layers that the vertical at x crosses, top down; a layer that only touches it is left out.
+        /// The layers that the vertical at x crosses, top down: a layer over each stretch where the vertical runs
+        /// through its inside, seen just right of x (just left of it at the right end of the geometry), so that of
+        /// two layers that meet along the vertical only one counts; a layer that only touches it is left out.
         /// </summary>
         public SoilProfile1D GetSoilProfile1D(double x)
+        {
+            SoilProfile1D profile = GetSoilProfile1D(x, x + sideOffset);
+            return profile.LayerCount > 0 ? profile : GetSoilProfile1D(x, x - sideOffset);
+        }
+
+        private SoilProfile1D GetSoilProfile1D(double x, double xInside)
         {
             var profile = new SoilProfile1D();
             foreach (var layer in Surfaces)
             {
                 var levels = layer.GeometrySurface.OuterLoop.GetAllZatXForSurface(x);
-                if (levels.Count > 1 && levels.Max() - levels.Min() > 1e-6)
+                levels.Sort((a, b) => b.CompareTo(a));
+                for (int i = 1; i < levels.Count; i++)
                 {
-                    profile.Layers.Add(new SoilLayer1D { TopLevel = levels.Max(), BottomLevel = levels.Min(), Soil = layer.Soil, IsAquifer = layer.IsAquifer });
+                    if (Contains(layer, xInside, (levels[i - 1] + levels[i]) / 2))
+                    {
+                        profile.Layers.Add(new SoilLayer1D { TopLevel = levels[i - 1], BottomLevel = levels[i], Soil = layer.Soil, IsAquifer = layer.IsAquifer });
+                    }
                 }
             }
             profile.Layers.Sort((a, b) => b.TopLevel.CompareTo(a.TopLevel));
@@ -90,24 +104,25 @@ namespace Quarovan.Geotechnics.Soils
 
         public SoilLayer2D GetSoilLayer(GeometryPoint point)
         {
-            foreach (var layer in Surfaces)
+            return Surfaces.FirstOrDefault(layer => Contains(layer, point.X, point.Z));
+        }
+
+        /// <summary>
+        /// Whether (x, z) lies inside the outline of the layer (crossings of a ray towards larger x).
+        /// </summary>
+        private static bool Contains(SoilLayer2D layer, double x, double z)
+        {
+            var points = layer.GeometrySurface.OuterLoop.Points;
+            bool inside = false;
+            for (int i = 0, j = points.Count - 1; i < points.Count; j = i++)
             {
-                var points = layer.GeometrySurface.OuterLoop.Points;
-                bool inside = false;
-                for (int i = 0, j = points.Count - 1; i < points.Count; j = i++)
+                if ((points[i].Z > z) != (points[j].Z > z) &&
+                    x < points[j].X + (z - points[j].Z) / (points[i].Z - points[j].Z) * (points[i].X - points[j].X))
                 {
-                    if ((points[i].Z > point.Z) != (points[j].Z > point.Z) &&
-                        point.X < points[j].X + (point.Z - points[j].Z) / (points[i].Z - points[j].Z) * (points[i].X - points[j].X))
-                    {
-                        inside = !inside;
-                    }
-                }
-                if (inside)
-                {
-                    return layer;
+                    inside = !inside;
                 }
             }
-            return null;
+            return inside;
         }
     }
 }
