@@ -1,5 +1,8 @@
 using System;
+using Quarovan.Geotechnics;
 using Quarovan.Geotechnics.Soils;
+using Quarovan.Mathematics;
+using Quarovan.Stability.Example;
 using Xunit;
 
 namespace Quarovan.Stability.Tests
@@ -82,8 +85,7 @@ namespace Quarovan.Stability.Tests
         public void UpliftReducesCohesionAndFrictionOfTheCoverLayer()
         {
             var model = Dike.Create();
-            model.MultiplicationFactorsCPhiForUpliftList.Add(new MultiplicationFactorOnCPhiForUplift { UpliftFactor = 1.1, MultiplicationFactor = 1.0 });
-            model.MultiplicationFactorsCPhiForUpliftList.Add(new MultiplicationFactorOnCPhiForUplift { UpliftFactor = 0.8, MultiplicationFactor = 0.6 });
+            AddUpliftTable(model, 1.1, 1.0, 0.8, 0.6);
 
             Slice slice = Dike.FilledSlice(model, 60, -2);
 
@@ -96,6 +98,62 @@ namespace Quarovan.Stability.Tests
             double expected = factorAt(46) + (factorAt(100) - factorAt(46)) * (60 - 46) / 54;
             Assert.Equal(4 * expected, slice.Cohesion, 6);
             Assert.Equal(20 * expected, slice.Phi, 6);
+        }
+
+        [Fact]
+        public void SplittingALayerAlongAVerticalKeepsTheUpliftReductionAndTheFactorOfSafety()
+        {
+            Func<bool, StabilityModel> create = split =>
+            {
+                var model = Dike.Create();
+                AddUpliftTable(model, 0.8, 0.6, 1.1, 1.0);
+                if (split)
+                {
+                    SoilLayer2D clay = Dike.Layer(model, "Clay");
+                    clay.GeometrySurface.OuterLoop.Points.Clear();
+                    ExampleDike.AddPoints(clay.GeometrySurface.OuterLoop, 0, 0, 20, 0, 46, 0, 70, 0, 70, -4, 0, -4);
+                    var polderClay = new SoilLayer2D { Soil = clay.Soil };
+                    ExampleDike.AddPoints(polderClay.GeometrySurface.OuterLoop, 70, 0, 100, 0, 100, -4, 70, -4);
+                    model.SoilProfile.Surfaces.Add(polderClay);
+                }
+                model.ModelOption = ModelOptions.PiezometricLine;
+                return model;
+            };
+            Func<StabilityModel, double> factor = model => Dike.Factor(model, new SlidingDualCircle
+                {
+                    ActiveCircle = new Point2D(44, 10), PassiveCircle = new Point2D(74, 4), TangentLine = -3.5, LeftCircleIsActive = true
+                });
+
+            // The same soil on both sides: only the linear interpolation over a column, which the new edge at x = 70
+            // shortens, may differ a little; counting the clay twice at the edge doubles the uplift factor there.
+            Assert.Equal(Dike.FilledSlice(create(false), 69, -2).Cohesion, Dike.FilledSlice(create(true), 69, -2).Cohesion, 0.1);
+            Assert.Equal(Dike.FilledSlice(create(false), 71, -2).Cohesion, Dike.FilledSlice(create(true), 71, -2).Cohesion, 0.1);
+            Assert.Equal(factor(create(false)), factor(create(true)), 0.02);
+        }
+
+        [Fact]
+        public void UpliftFactorOnAnInnerTableValueTakesItsMultiplicationFactor()
+        {
+            var model = Dike.Create();
+            var upliftCalculator = new UpliftCalculator { SoilProfile2D = model.SoilProfile, Waternet = model.GeotechnicsData.CurrentWaternet };
+            // The polder column runs from x = 46 to 100; the table holds the uplift factors at both its edges.
+            AddUpliftTable(model, 0.5, 0.5, upliftCalculator.DetermineUpliftPotentialAtXAtTopOfHighestAquiferFromA2DProfile(46), 0.7,
+                           upliftCalculator.DetermineUpliftPotentialAtXAtTopOfHighestAquiferFromA2DProfile(100), 0.9, 1.5, 1.0);
+
+            Slice slice = Dike.FilledSlice(model, 60, -2);
+
+            Assert.Equal(4 * (0.7 + 0.2 * (60 - 46) / 54), slice.Cohesion, 6);
+        }
+
+        /// <summary>
+        /// Adds uplift factor, multiplication factor pairs to the model's table.
+        /// </summary>
+        private static void AddUpliftTable(StabilityModel model, params double[] pairs)
+        {
+            for (int i = 0; i < pairs.Length; i += 2)
+            {
+                model.MultiplicationFactorsCPhiForUpliftList.Add(new MultiplicationFactorOnCPhiForUplift { UpliftFactor = pairs[i], MultiplicationFactor = pairs[i + 1] });
+            }
         }
     }
 }
