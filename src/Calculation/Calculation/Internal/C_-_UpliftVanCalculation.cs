@@ -309,7 +309,7 @@ namespace Quarovan.Stability.Calculation2
                 zTop = column.Areas[0].ZCoordinateTop();
                 zBottom = cLevel;
                 poreL = column.Areas[0].PorePressureTop();
-                poreR = column.Areas[0].PorePressureBottom();
+                poreR = column.Areas[0].PorePressureAtZ(zBottom);
                 moment = moment + DetermineWaterMomentOnVertical(poreL, poreR, zTop, zBottom, circle.Zcentre);
             }
             else
@@ -373,7 +373,7 @@ namespace Quarovan.Stability.Calculation2
                 zTop = column.Areas[0].ZCoordinateTop();
                 zBottom = level;
                 poreL = column.Areas[0].PorePressureTop();
-                poreR = column.Areas[0].PorePressureBottom();
+                poreR = column.Areas[0].PorePressureAtZ(zBottom);
                 force = force + 0.5 * (poreL + poreR) * (zTop - zBottom);
             }
             else
@@ -443,8 +443,8 @@ namespace Quarovan.Stability.Calculation2
             }
             
             Circle circle = new Circle();
-            circle.Xcentre = slidingCurve.ActiveCircle.X;
-            circle.Zcentre = slidingCurve.ActiveCircle.Y;
+            circle.Xcentre = this.xMidLeft;
+            circle.Zcentre = this.zMidLeft;
             circle.Radius = circle.Zcentre - this.zTangent;
             result += this.WaterMomentOnVerticals(circle);
             double add = this.WaterMomentOnCircleEnd(circle, true);
@@ -462,8 +462,8 @@ namespace Quarovan.Stability.Calculation2
             }
 
             Circle circle = new Circle();
-            circle.Xcentre = slidingCurve.PassiveCircle.X;
-            circle.Zcentre = slidingCurve.PassiveCircle.Y;
+            circle.Xcentre = this.xMidRight;
+            circle.Zcentre = this.zMidRight;
             circle.Radius = circle.Zcentre - this.zTangent;
             result += WaterMomentOnVerticals(circle);
             result += WaterMomentOnCircleEnd(circle, false);
@@ -583,7 +583,7 @@ namespace Quarovan.Stability.Calculation2
                     {
                         this.passiveForce = (Math.Abs(totDrivingLeft) + Math.Abs(resMomLeft / faI)) / massArmLeft;
                         this.activeForce = (Math.Abs(totDrivingRight) - Math.Abs(resMomRight / faI)) / massArmRight;
-                        activeDrivingDMoment = totDrivingRight;
+                        this.activeDrivingMoment = totDrivingRight;
                         this.activeResistingMoment = resMomRight;
                         this.passiveDrivingMoment = totDrivingLeft;
                         this.passiveResistingMoment = resMomLeft;
@@ -640,7 +640,7 @@ namespace Quarovan.Stability.Calculation2
                 result = 1001.0;
                 LogManager.Add(new LogMessage(LogMessageType.Warning, this, "Driving moment too small"));
             }
-            else if (counter >= 15)
+            else if (counter > 15)
             {
                 result = 1001.0;
                 LogManager.Add(new LogMessage(LogMessageType.Warning, this, "More than " + Convert.ToString(15) + " iterations"));
