@@ -643,10 +643,9 @@ namespace Quarovan.Stability.Calculation2
                     textDistance = double.MaxValue;
                     if (Result)
                         {
-
+                            Result = false;
                             if (intersectionPointsAllPoints.Count == 0)
                         {
-                            Result = false;
                             for (int i = 0; i < intersectionPointsPassive.Count; i++)
                             {
                                 if (intersectionPointsPassive[i].X > upliftVanSlidingCurve.PassiveCircle.X)
@@ -685,9 +684,9 @@ namespace Quarovan.Stability.Calculation2
                 textDistance = double.MaxValue;
                 if (Result)
                     {
+                        Result = false;
                          if (intersectionPointsAllPoints.Count == 0)
                     {
-                        Result = false;
                         for (int i = 0; i < intersectionPointsActive.Count; i++)
                         {
                             if (intersectionPointsActive[i].X > upliftVanSlidingCurve.ActiveCircle.X)
@@ -787,7 +786,7 @@ namespace Quarovan.Stability.Calculation2
             double maxRadiusLeft = slidingCircle.ActiveCircle.Y - slidingCircle.TangentLine;
             double maxRadiusRight = slidingCircle.PassiveCircle.Y - slidingCircle.TangentLine;
 
-            for (int i = 1; i < changingPoints.Count; i++)
+            for (int i = 1; i <= changingPoints.Count; i++)
             {
                 if (changingPoints[i - 1].X > slidingCircle.LeftPoint.X &&
                     changingPoints[i - 1].X < slidingCircle.RightPoint.X)
@@ -803,7 +802,7 @@ namespace Quarovan.Stability.Calculation2
                         NextSlice(slidingCircle, changingPoints[i - 1].X);
                     }
                         // Add start and endpoint on the wig
-                    else if (changingPoints[i - 1].Y > slidingCircle.TangentLine &&
+                    else if (changingPoints[i - 1].Z > slidingCircle.TangentLine &&
                              changingPoints[i - 1].X >
                              Math.Min(slidingCircle.PassiveCircle.X, slidingCircle.ActiveCircle.X) &&
                              changingPoints[i - 1].X <
