@@ -106,7 +106,9 @@ namespace Quarovan.Stability.Calculation2
                 reverseSlice.LeftForce = reverseSlice.RightForce;
                 reverseSlice.RightForce = helpdouble;
                 reverseSlice.HPoreOnSurface = -reverseSlice.HPoreOnSurface;
-                reverseSlice.LeftForceAngle = -reverseSlice.LeftForceAngle;
+                helpdouble = reverseSlice.LeftForceAngle;
+                reverseSlice.LeftForceAngle = -reverseSlice.RightForceAngle;
+                reverseSlice.RightForceAngle = -helpdouble;
             }
 
             for (length = Convert.ToInt32(slidingCurve.Slices.Count / 2), order1 = 0; order1 < length; order1++)
@@ -263,7 +265,7 @@ namespace Quarovan.Stability.Calculation2
 
         private void GetShearForces()
         {
-            for (int index = 0; index < slidingCurve.Slices.Count - 1; index++)
+            for (int index = 0; index < slidingCurve.Slices.Count; index++)
             {
                 Slice currentSlice = (Slice)slidingCurve.Slices[index];
                 if (currentSlice.ArcLength > 0)    //Vervallen van die slice zonder lengte
@@ -319,7 +321,7 @@ namespace Quarovan.Stability.Calculation2
                 helpBool = IterateConstantResultantSlopes();
                 ForceSolutionWithinRestraints();
                 num++;
-                if ((num == CMaxIterations) || (safety < 0))
+                if ((!helpBool && num == CMaxIterations) || (safety < 0))
                 {
                     safety = double.MaxValue;
                     break;
