@@ -484,7 +484,12 @@ namespace Quarovan.Stability.Calculation2
                     Zsnij[Ns] = pointString.Points[0].Z;
                 }
             }
-            return new GeometryPointString {Points = {new GeometryPoint(xsnij[1], 0, Zsnij[1]), new GeometryPoint(xsnij[2], 0, Zsnij[2])}};
+            var intersections = new GeometryPointString();
+            for (int i = 1; i <= Ns; i++)
+            {
+                intersections.Points.Add(new GeometryPoint(xsnij[i], 0, Zsnij[i]));
+            }
+            return intersections;
         }
 
         public static double Distance2D(double X1, double Y1, double X2, double Y2)
@@ -550,7 +555,7 @@ namespace Quarovan.Stability.Calculation2
             bFinished = false;
             if (ASurface == null)
             {
-                bFinished = false;
+                return tZTop;
             }
             xs = ASurface[ASurface.GetLowerBound(0)].XCoor;
             xe = ASurface[ASurface.GetUpperBound(0)].XCoor;

@@ -214,7 +214,7 @@ namespace Quarovan.Stability.Calculation2
                 LogManager.Add(new LogMessage(LogMessageType.Information, this, "Driving moment too small"));
 
             }
-            else if (numberOfIterations >= maximumnumberOfIterations)
+            else if (numberOfIterations > maximumnumberOfIterations)
             {
                 safetyfactor = 1001;
                 LogManager.Add(new LogMessage(LogMessageType.Information, this, "More than max " + maximumnumberOfIterations + " iterations"));

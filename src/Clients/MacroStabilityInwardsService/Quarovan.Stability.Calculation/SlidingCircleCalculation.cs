@@ -164,10 +164,10 @@ namespace Quarovan.Stability.Calculation2
                         points.Points.Add(new GeometryPoint(x, 0, ya));
                         points.Points.Add(new GeometryPoint(x, 0, yb));
                         GeometryPointString intersects = MStabDatafunctions.GetIntersectionPointsCircleAndline(circle, points);
-                        if (intersects.Points.Count == 2)
+                        if (intersects.Points.Count > 0)
                         {
                             double z3 = intersects.Points[0].Z;
-                            double z4 = intersects.Points[1].Z;
+                            double z4 = intersects.Points[intersects.Points.Count - 1].Z;
                             if (z3 >= ya && z3 <= yb)
                             {
                                 ya = z3;
