@@ -1,6 +1,10 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Quarovan.Geometry;
+using Quarovan.Geotechnics;
 using Quarovan.Geotechnics.Soils;
+using Quarovan.Geotechnics.SurfaceLines;
 using Quarovan.Mathematics;
 using Quarovan.Stability.Calculation2;
 using Quarovan.Stability.Example;
@@ -33,6 +37,31 @@ namespace Quarovan.Stability.Tests
         public static SlidingCircle Circle(double x, double z, double radius)
         {
             return new SlidingCircle { Center = new Point2D(x, z), Radius = radius };
+        }
+
+        /// <summary>
+        /// Moves every point of the surface line, its characteristic points, the layers and the waternet; a move that
+        /// mirrors the dike also reverses the lines, so that they keep running from left to right.
+        /// </summary>
+        public static void MovePoints(StabilityModel model, Action<GeometryPoint> move, bool mirror = false)
+        {
+            Waternet waternet = model.GeotechnicsData.CurrentWaternet;
+            var lines = new List<GeometryPointString> { model.SurfaceLine2.Geometry, waternet.PhreaticLine };
+            lines.AddRange(model.SoilProfile.Surfaces.Select(layer => layer.GeometrySurface.OuterLoop));
+            lines.AddRange(waternet.HeadLineList);
+            lines.AddRange(waternet.WaternetLineList);
+            foreach (GeometryPointString line in lines)
+            {
+                line.Points.ForEach(move);
+                if (mirror)
+                {
+                    line.Points.Reverse();
+                }
+            }
+            foreach (CharacteristicPointType type in Enum.GetValues(typeof(CharacteristicPointType)))
+            {
+                move(model.SurfaceLine2.CharacteristicPoints.GetGeometryPoint(type));
+            }
         }
 
         /// <summary>

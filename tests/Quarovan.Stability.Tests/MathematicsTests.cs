@@ -95,6 +95,12 @@ namespace Quarovan.Stability.Tests
             Assert.Equal(8, System.Math.Abs(x1 - x2), 8);
             Assert.Equal(3, z1, 8);
             Assert.Equal(-4, MStabDatafunctions.ZAtXOnCircle(3, 0, 0, 5), 8);
+
+            // a line of two segments that each cross the circle once
+            var line = new GeometryPointString { Points = { new GeometryPoint(-10, 0, 3), new GeometryPoint(0, 0, 3), new GeometryPoint(10, 0, 3) } };
+            var points = MStabDatafunctions.GetUniqueIntersectionPoints(0, 0, 5, line);
+            Assert.Equal(2, points.Count);
+            Assert.All(points, p => Assert.Equal(4, System.Math.Abs(p.X), 8));
         }
 
         [Fact]
