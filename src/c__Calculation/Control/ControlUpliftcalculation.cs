@@ -17,6 +17,7 @@ namespace Quarovan.Stability.Calculation2
         private double gridheight;
         private double gridwidth;
         private SlipCircleGrid leftGridActive;
+        private int maxGridMoves = 50;
         private GeometryPoint localBottomGridLeft;
         private GeometryPoint localBottomGridRight;
         private double localDeltaX;
@@ -92,6 +93,7 @@ namespace Quarovan.Stability.Calculation2
         public override void Initialize(StabilityModel stabilityModel)
         {
             gridMove = stabilityModel.MoveGrid;
+            maxGridMoves = stabilityModel.NumberOfGridMoves;
             isAutomatic = stabilityModel.SlipCircle.Auto;
 
             slipPlaneUpliftVan = stabilityModel.SlipPlaneUpliftVan;
@@ -186,7 +188,7 @@ namespace Quarovan.Stability.Calculation2
             }
             if (slipCircleTangentLine.TangentLineNumber > 1)
             {
-                deltaTangent = (slipCircleTangentLine.TangentLineZTop - slipCircleTangentLine.TangentLineZBottom) / slipCircleTangentLine.TangentLineNumber;
+                deltaTangent = (slipCircleTangentLine.TangentLineZTop - slipCircleTangentLine.TangentLineZBottom) / (slipCircleTangentLine.TangentLineNumber - 1);
             }
         }
 
@@ -236,7 +238,7 @@ namespace Quarovan.Stability.Calculation2
                 return false;
             }
             minimumTangentLevel = minimumSlidingCurve.TangentLine;
-            if ((boundaryIndicator == 0) && (slipCircleTangentLine.TangentLineNumber > 1))
+            if ((boundaryIndicator == 0) && (slipCircleTangentLine.TangentLineNumber > 2))
             {
                 if (Math.Abs(minimumTangentLevel - topTangent) < precision)
                 {
@@ -395,6 +397,7 @@ namespace Quarovan.Stability.Calculation2
             {
                 bottomTangent = topTangent - deltaTangent;
                 topTangent = bottomTangent + tangentheigth;
+                tangentLevels = tangentLevels.ConvertAll(level => level + tangentheigth - deltaTangent);
             }
         }
 
@@ -404,6 +407,7 @@ namespace Quarovan.Stability.Calculation2
             {
                 topTangent = bottomTangent + deltaTangent;
                 bottomTangent = topTangent - tangentheigth;
+                tangentLevels = tangentLevels.ConvertAll(level => level - tangentheigth + deltaTangent);
             }
         }
 
@@ -465,7 +469,7 @@ namespace Quarovan.Stability.Calculation2
             numberOfMoves = 0;
             if (gridMove)
             {
-                while (IsMinimumOnBoundary())
+                while (numberOfMoves < maxGridMoves && IsMinimumOnBoundary())
                 {
                     DoGridCalCalculation();
                     numberOfMoves++;
