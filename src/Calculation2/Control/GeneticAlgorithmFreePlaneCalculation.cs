@@ -295,7 +295,7 @@ namespace Quarovan.Stability.Calculation2
 
             for (int index = 1; index < count - 1; index++)
             {
-                GeometryPoint iPoint = GetIntervalPoint(innerSlipPlane.Points[index], outerSlipPlane.Points[index], parameterValues[index]);
+                GeometryPoint iPoint = GetIntervalPoint(outerSlipPlane.Points[index], innerSlipPlane.Points[index], parameterValues[index]);
                 if (iPoint != null)
                 {
                     spencerPlane.SpencerSlipPlane.Add(iPoint.GetPointXz());
