@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Quarovan.Geometry;
 using Quarovan.Mathematics;
@@ -93,6 +94,29 @@ namespace Quarovan.Stability.Tests
         }
 
         [Fact]
+        public void UpliftVanGridMovesItsTangentLinesWithinTheNumberOfMoves()
+        {
+            // With tangent lines from -3.5 down to -4.5 the grid minimum lies on the lowest one.
+            Func<bool, int, SlidingDualCircle> search = (moveGrid, moves) =>
+            {
+                var model = Dike.Create();
+                model.ModelOption = ModelOptions.PiezometricLine;
+                model.MoveGrid = moveGrid;
+                model.NumberOfGridMoves = moves;
+                Example.ExampleDike.SetTangentLine(model.SlipPlaneUpliftVan.SlipPlaneTangentLine, -3.5, -4.5, 3);
+                new StabilityCalculation().RunCalculation(model);
+                return (SlidingDualCircle)model.MinimumSafetyCurve;
+            };
+
+            SlidingDualCircle grid = search(false, 50);
+            Assert.Equal(-4.5, grid.TangentLine, 6);
+            Assert.Equal(grid.SafetyFactor, search(true, 0).SafetyFactor);
+            SlidingDualCircle moved = search(true, 50);
+            Assert.True(moved.TangentLine < -4.6, $"tangent line {moved.TangentLine}");
+            Assert.True(moved.SafetyFactor < grid.SafetyFactor);
+        }
+
+        [Fact]
         public void UpliftVanGridWithAutomaticTangentLinesUsesLayerBoundaries()
         {
             var model = Dike.Create();
@@ -118,6 +142,30 @@ namespace Quarovan.Stability.Tests
 
             Assert.InRange(found.SafetyFactor, 0.5, bounding);
             Assert.Equal(found.SafetyFactor, PlaneFactor(found.SpencerSlipPlane.Select(p => new GeometryPoint(p.X, 0, p.Y))), 6);
+        }
+
+        [Fact]
+        public void SpencerPlanePointForcedIntoPlaceKeepsItsPlaceWhenItsGenesAreReadAgain()
+        {
+            // The third point (from 40 on the outer plane to 50 on the inner one) can lie left of the second.
+            var model = Dike.Create();
+            model.SlipPlanes.Clear();
+            var outer = new SlipPlane();
+            Example.ExampleDike.AddPoints(outer, 31, 6, 36, -1, 40, -2, 56, 0);
+            var inner = new SlipPlane();
+            Example.ExampleDike.AddPoints(inner, 34, 6, 44, 0, 50, -1, 52, 0);
+            model.SlipPlanes.Add(outer);
+            model.SlipPlanes.Add(inner);
+            var calculation = new GeneticAlgorithmFreePlaneCalculation(model);
+            calculation.Initialize(model);
+
+            foreach (double[] genome in new[] { new[] { 0, 0.625, 0.05, 0 }, new[] { 0, 0.375, 0.95, 0 } })
+            {
+                var forced = calculation.CreateSlipPoints(genome).SpencerSlipPlane;
+                var again = calculation.CreateSlipPoints(genome).SpencerSlipPlane;
+                Assert.Equal(forced.Select(p => Math.Round(p.X, 6)), again.Select(p => Math.Round(p.X, 6)));
+                Assert.Equal(forced.Select(p => Math.Round(p.Y, 6)), again.Select(p => Math.Round(p.Y, 6)));
+            }
         }
 
         [Fact]
