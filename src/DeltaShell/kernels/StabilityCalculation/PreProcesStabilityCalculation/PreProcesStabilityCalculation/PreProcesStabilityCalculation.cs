@@ -272,6 +272,10 @@ namespace Quarovan.Stability.Calculation2
         public void UpdatePreprocessing()
         {
             interpolationColumns = new List<InterpolationColumn>();
+            xCoordList.Clear();
+            changingPoints.Clear();
+            popsInSoilArray.Clear();
+            lastUsedColumn = 0;
             StartPreProcessing();
         }
 
@@ -661,7 +665,7 @@ namespace Quarovan.Stability.Calculation2
         /// </summary>
         public void FillAreasInColumnsWithMultiplicationFactor()
         {
-            GeometryPoint dikeTopPolder = SurfaceLine.CharacteristicPoints.GetGeometryPoint(CharacteristicPointType.DikeTopAtPolder);
+            GeometryPoint dikeTopPolder = SurfaceLine?.CharacteristicPoints.GetGeometryPoint(CharacteristicPointType.DikeTopAtPolder);
 
             for (int i = 0; i < interpolationColumns.Count; i++)
             {
@@ -676,7 +680,7 @@ namespace Quarovan.Stability.Calculation2
                     {
                         double coverLeft = profile2D.GetSoilProfile1D(xLeft).TopLevel - profile2D.GetSoilProfile1D(xLeft).GetTopLevelOfHighestAquifer();
                         double coverRight = profile2D.GetSoilProfile1D(xRight).TopLevel - profile2D.GetSoilProfile1D(xRight).GetTopLevelOfHighestAquifer();
-                        if (interpolationColumns[i].XRight > dikeTopPolder.X)
+                        if (dikeTopPolder == null || interpolationColumns[i].XRight > dikeTopPolder.X)
                         {
                             UpliftCalculator upliftCalculator = new UpliftCalculator();
                             upliftCalculator.SoilProfile2D = profile2D;
@@ -880,7 +884,7 @@ namespace Quarovan.Stability.Calculation2
         private void DeterminePopFromPreconsolidationStressInSoil(PreConsolidationStress preconStress)
         {
             InterpolationColumn col = GetColumnAtX(preconStress.X);
-            InterpolationArea ar = col.getArea(preconStress.Z);
+            InterpolationArea ar = col?.getArea(preconStress.Z);
             if (ar != null)
             {
                 ar.DetermineParameters();
@@ -894,7 +898,7 @@ namespace Quarovan.Stability.Calculation2
             }
             else
             {
-                ar = col.getArea(preconStress.Z - 0.0001);
+                ar = col?.getArea(preconStress.Z - 0.0001);
                 if (ar != null)
                 {
                     ar.DetermineParameters();
@@ -943,13 +947,18 @@ namespace Quarovan.Stability.Calculation2
                             dxx = Math.Abs(x - popsInSoilArray[j].XCoor);
                             if (dxx <= mindx)
                             {
+                                if (dxx < mindx)
+                                {
+                                    popmid = 0;
+                                    np = 0;
+                                }
                                 popmid += popsInSoilArray[j].Pop;
                                 mindx = dxx;
                                 np++;
                             }
                         }
 
-                        popmid = popmid / np;
+                        popmid = np > 0 ? popmid / np : popmid;
                         foreach (InterpolationArea ar in interpolationColumns[i].Areas)
                         {
                             ar.POP = popmid;
