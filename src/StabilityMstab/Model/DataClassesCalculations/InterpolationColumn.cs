@@ -43,8 +43,8 @@ namespace Quarovan.Stability.Calculation2
 
         private double helpRightX;
         private List<double> helpRightpoints;
-        private double helpZFreaLeft;
-        private double helpZFreaRight;
+        private double helpZFreaLeft = double.NaN;
+        private double helpZFreaRight = double.NaN;
 
         private double xCoordinate;
        private double zCoordinate;
@@ -993,7 +993,7 @@ namespace Quarovan.Stability.Calculation2
                 }
 
                 // preconsolidatietoestand alleen zolang binnen preconsolidatiegrens
-                if (ZPreConBoundaryLeft != Double.NaN)
+                if (!Double.IsNaN(ZPreConBoundaryLeft))
                 {
                     if (areas[j].HelpZTopLeft <= (ZPreConBoundaryLeft + 0.001))
                     {
