@@ -107,8 +107,9 @@ namespace Quarovan.Stability.Calculation2
                     return CalculationResult.Success;
                 }
             }
-            catch
+            catch (Exception exception)
             {
+                LogManager.Add(new LogMessage(LogMessageType.Error, this, exception.Message));
                 return CalculationResult.Error;
             }
 
