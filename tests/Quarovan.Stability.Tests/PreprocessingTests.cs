@@ -1,6 +1,7 @@
 using System;
 using Quarovan.Geotechnics;
 using Quarovan.Geotechnics.Soils;
+using Quarovan.Geotechnics.SurfaceLines;
 using Quarovan.Mathematics;
 using Quarovan.Stability.Example;
 using Xunit;
@@ -53,6 +54,8 @@ namespace Quarovan.Stability.Tests
             clay.RatioCuPc = 0.25;
             clay.StrengthIncreaseExponent = 0.8;
             model.SoilProfile.PreconsolidationStresses.Add(new PreConsolidationStress { X = 60, Z = -2, StressValue = 100 });
+            // a point outside the profile is reported and left out
+            model.SoilProfile.PreconsolidationStresses.Add(new PreConsolidationStress { X = 150, Z = -2, StressValue = 300 });
 
             Slice slice = Dike.FilledSlice(model, 60, -2);
 
@@ -60,6 +63,45 @@ namespace Quarovan.Stability.Tests
             double pop = 100 - effective;
             Assert.Equal(pop, slice.POP, 6);
             Assert.Equal(effective * 0.25 * Math.Pow(1 + pop / effective, 0.8), slice.Cohesion, 6);
+        }
+
+        [Fact]
+        public void ColumnWithoutPopOfItsOwnTakesThatOfTheNearestPreconsolidationStress()
+        {
+            Func<bool, double> cohesion = farPointFirst =>
+            {
+                var model = Dike.Create();
+                Soil clay = Dike.Soil(model, "Clay");
+                clay.ShearStrengthModel = ShearStrengthModel.ConstantPreOverburdenPressure;
+                clay.RatioCuPc = 0.25;
+                clay.StrengthIncreaseExponent = 0.8;
+                // both points lie in the dike clay, which the polder columns do not hold
+                if (farPointFirst)
+                {
+                    model.SoilProfile.PreconsolidationStresses.Add(new PreConsolidationStress { X = 28, Z = 2, StressValue = 200 });
+                }
+                model.SoilProfile.PreconsolidationStresses.Add(new PreConsolidationStress { X = 40, Z = 1, StressValue = 100 });
+                return Dike.FilledSlice(model, 60, -2).Cohesion;
+            };
+
+            Assert.Equal(cohesion(false), cohesion(true), 6);
+        }
+
+        [Fact]
+        public void UpdatedPreprocessingStartsAfresh()
+        {
+            var model = Dike.Create();
+            var stress = new PreConsolidationStress { X = 60, Z = -2, StressValue = 100 };
+            model.SoilProfile.PreconsolidationStresses.Add(stress);
+            var preProcess = Dike.Preprocess(model);
+
+            stress.StressValue = 150;
+            preProcess.UpdatePreprocessing();
+
+            var fresh = Dike.Preprocess(model);
+            Assert.Equal(fresh.ChangingPoints.Count, preProcess.ChangingPoints.Count);
+            Assert.Equal(fresh.InterpolationColumns.Count, preProcess.InterpolationColumns.Count);
+            Assert.Equal(fresh.GetAreaAtXZ(60, -2).POP, preProcess.GetAreaAtXZ(60, -2).POP, 6);
         }
 
         [Fact]
@@ -98,6 +140,10 @@ namespace Quarovan.Stability.Tests
             double expected = factorAt(46) + (factorAt(100) - factorAt(46)) * (60 - 46) / 54;
             Assert.Equal(4 * expected, slice.Cohesion, 6);
             Assert.Equal(20 * expected, slice.Phi, 6);
+
+            // without the dike top at the polder side every column is reduced where the cover is thin
+            model.SurfaceLine2.CharacteristicPoints.SetGeometryPoint(CharacteristicPointType.DikeTopAtPolder, null);
+            Assert.Equal(4 * expected, Dike.FilledSlice(model, 60, -2).Cohesion, 6);
         }
 
         [Fact]
