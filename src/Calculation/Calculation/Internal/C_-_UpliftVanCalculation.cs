@@ -19,7 +19,6 @@ namespace Quarovan.Stability.Calculation2
         double radRight;
         double xPassiveCentre;
         double zPassiveCentre;
-        double activeDrivingDMoment;                // debugging
         double activeDrivingMoment;
         double activeResistingMoment;
         double zTangent;
