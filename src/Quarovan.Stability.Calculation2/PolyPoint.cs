@@ -5,11 +5,4 @@ namespace Quarovan.Stability.Calculation2
         public double X;
         public double Y;
     }
-
-    public enum TPreStressType
-    {
-        psPop = 0,
-        psPreConStress = 1,
-        psOcr = 2
-    }
 }
