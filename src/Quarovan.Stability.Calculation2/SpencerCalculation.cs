@@ -27,8 +27,6 @@ namespace Quarovan.Stability.Calculation2
             {
                 slicesFiller.FillSlicesByInterpolation(slidingCurve.Slices[i], 1e-05);
             }
-            return;
-
         }
 
 
@@ -55,7 +53,6 @@ namespace Quarovan.Stability.Calculation2
             slicesCreator.SetWaternet(PreProcessCalculation.Waternet);
             slicesCreator.SetSurfaceLine(PreProcessCalculation.SurfaceLine);
             slicesCreator.Spencerplane = fillPlane((SlidingPlane)slidingCurve);
-            SlipplaneConstraints constraints = PreProcessCalculation.Constraints;
             slicesCreator.StriveWidth = slidingCurve.MaximumSliceWidth;
             slicesCreator.CreateSpencerSlices((SlidingPlane)slidingCurve);
         }
@@ -70,20 +67,20 @@ namespace Quarovan.Stability.Calculation2
         {
             int length, order1, order2;
             double helpdouble;
-            GeometryPoint GeoPoint1 = new GeometryPoint();
+            GeometryPoint leftPoint = new GeometryPoint();
 
-            GeoPoint1.X = slidingCurve.LeftPoint.X;
-            GeoPoint1.Z = slidingCurve.LeftPoint.Z;
+            leftPoint.X = slidingCurve.LeftPoint.X;
+            leftPoint.Z = slidingCurve.LeftPoint.Z;
 
             slidingCurve.LeftPoint.X = -slidingCurve.RightPoint.X;
             slidingCurve.LeftPoint.Z = -slidingCurve.RightPoint.Z;
 
-            slidingCurve.RightPoint.X = -GeoPoint1.X;
-            slidingCurve.RightPoint.Z = -GeoPoint1.Z;
+            slidingCurve.RightPoint.X = -leftPoint.X;
+            slidingCurve.RightPoint.Z = -leftPoint.Z;
             Slice reverseSlice;
             for (int i = 0; i < slidingCurve.Slices.Count; i++)
             {
-                reverseSlice = (Slice)slidingCurve.Slices[i];
+                reverseSlice = slidingCurve.Slices[i];
                 helpdouble = reverseSlice.TopLeft.X;
                 reverseSlice.TopLeft.X = -reverseSlice.TopRight.X;
                 reverseSlice.BottomLeft.X = -reverseSlice.TopRight.X;
@@ -111,7 +108,7 @@ namespace Quarovan.Stability.Calculation2
                 reverseSlice.RightForceAngle = -helpdouble;
             }
 
-            for (length = Convert.ToInt32(slidingCurve.Slices.Count / 2), order1 = 0; order1 < length; order1++)
+            for (length = slidingCurve.Slices.Count / 2, order1 = 0; order1 < length; order1++)
             {
                 order2 = slidingCurve.Slices.Count - 1 - order1;
                 SwapSlices(order1, order2, slidingCurve);
@@ -127,14 +124,14 @@ namespace Quarovan.Stability.Calculation2
                 double helpdouble1;
                 double helpdouble2;
                 double helpdouble3;
-                Slice sliceIndex = (Slice)slidingCurve.Slices[i];
-                if (sliceIndex.Phi * CDegreeToRad < 1E-012)
+                Slice slice = slidingCurve.Slices[i];
+                if (slice.Phi * CDegreeToRad < 1E-012)
                 {
                     helpdouble1 = 1E-012;
                 }
                 else
                 {
-                    helpdouble1 = (sliceIndex.Phi * CDegreeToRad);
+                    helpdouble1 = (slice.Phi * CDegreeToRad);
                 }
                 helpdouble2 = -(slidingCurve.Slices[i].BottomAngle + (Math.PI + (Math.Atan(-safety / Math.Tan(helpdouble1)))));
                 AMinDelta = Math.Max(helpdouble2, AMinDelta);
@@ -147,7 +144,7 @@ namespace Quarovan.Stability.Calculation2
         {
             for (int i = 0; i < slidingCurve.Slices.Count; i++)
             {
-                ((Slice)(slidingCurve.Slices[i])).DetermineResultantMoment();
+                slidingCurve.Slices[i].DetermineResultantMoment();
             }
         }
 
@@ -155,7 +152,6 @@ namespace Quarovan.Stability.Calculation2
         {
             int index;
             double helpdouble1 = ((1 / safety) + CInverseSafetyShift);
-            double helpdouble2;
             double helpdouble3 = double.MinValue;
             double helpdouble4 = double.MaxValue;
             for (index = 0; index < slidingCurve.Slices.Count; index++)
@@ -165,52 +161,51 @@ namespace Quarovan.Stability.Calculation2
                     - Math.Atan(Math.Tan(slidingCurve.Slices[index].Phi * CDegreeToRad) * helpdouble1) - slidingCurve.Slices[index].BottomAngle);
             }
 
-            helpdouble2 = Math.Max(helpdouble3 + (2 * CDeltaShift), Math.Min(this.delta, helpdouble4 - CDeltaShift));
-            this.delta = helpdouble2;
+            this.delta = Math.Max(helpdouble3 + (2 * CDeltaShift), Math.Min(this.delta, helpdouble4 - CDeltaShift));
         }
 
         private void DetermineInterSliceForces()
 
         {
-            Slice firstSlice = (Slice)(slidingCurve.Slices[0]);
+            Slice slice = slidingCurve.Slices[0];
 
 
 
-            firstSlice.LeftForce = 0;
-            firstSlice.LeftForceY = firstSlice.BottomLeft.Y;
-            firstSlice.LeftForceAngle = this.delta;
+            slice.LeftForce = 0;
+            slice.LeftForceY = slice.BottomLeft.Y;
+            slice.LeftForceAngle = this.delta;
             for (int index = 0; index < slidingCurve.Slices.Count; index++)
             {
-                firstSlice = (Slice)slidingCurve.Slices[index];
-                firstSlice.TmpSafety = this.safety;
-                firstSlice.ResultantAngle = this.delta;
-                firstSlice.DetermineResultantNorm();
-                firstSlice.DetermineResultantForce();
+                slice = slidingCurve.Slices[index];
+                slice.TmpSafety = this.safety;
+                slice.ResultantAngle = this.delta;
+                slice.DetermineResultantNorm();
+                slice.DetermineResultantForce();
             }
             for (int index = 0; index < slidingCurve.Slices.Count - 1; index++)
             {
-                firstSlice = (Slice)slidingCurve.Slices[index];
-                firstSlice.DetermineInterSliceForces();
-                ((Slice)(slidingCurve.Slices[index + 1])).LeftForce = (firstSlice).RightForce;
-                ((Slice)(slidingCurve.Slices[index + 1])).LeftForceY = firstSlice.RightForceY;
-                ((Slice)(slidingCurve.Slices[index + 1])).LeftForceAngle = firstSlice.RightForceAngle;
+                slice = slidingCurve.Slices[index];
+                slice.DetermineInterSliceForces();
+                slidingCurve.Slices[index + 1].LeftForce = slice.RightForce;
+                slidingCurve.Slices[index + 1].LeftForceY = slice.RightForceY;
+                slidingCurve.Slices[index + 1].LeftForceAngle = slice.RightForceAngle;
             }
-            firstSlice = (Slice)(slidingCurve.Slices[slidingCurve.Slices.Count - 1]);
-            firstSlice.RightForce = 0;
-            firstSlice.RightForceY = firstSlice.BottomRight.Y;
-            firstSlice.RightForceAngle = this.delta;
+            slice = slidingCurve.Slices[slidingCurve.Slices.Count - 1];
+            slice.RightForce = 0;
+            slice.RightForceY = slice.BottomRight.Y;
+            slice.RightForceAngle = this.delta;
         }
 
         private double DetermineForceImbalance()
         {
-            Slice lastSlice = (Slice)(slidingCurve.Slices[slidingCurve.Slices.Count - 1]);
+            Slice lastSlice = slidingCurve.Slices[slidingCurve.Slices.Count - 1];
 
             return (lastSlice.LeftForce * Math.Cos(lastSlice.LeftForceAngle - lastSlice.RightForceAngle)) + (lastSlice.ResultantForce * Math.Cos(lastSlice.ResultantAngle - lastSlice.RightForceAngle));
         }
 
         private double DetermineMomentImbalance()
         {
-            Slice lastSlice = (Slice)(slidingCurve.Slices[slidingCurve.Slices.Count - 1]);
+            Slice lastSlice = slidingCurve.Slices[slidingCurve.Slices.Count - 1];
 
             return lastSlice.ResultantMoment + ((lastSlice.LeftForce * Math.Cos(lastSlice.LeftForceAngle)) * (lastSlice.LeftForceY - lastSlice.ZCenterBottom - (Math.Tan(lastSlice.LeftForceAngle) * (lastSlice.Width) / 2)));
         }
@@ -218,11 +213,11 @@ namespace Quarovan.Stability.Calculation2
         private bool IterateConstantResultantSlopes()
         {
             bool Result;
-            double helpdouble9, helpdouble8;
-            double diffm, diffn, helpdouble7, helpdouble6, deltaDiff, safetyDiff,
-            helpdouble5, helpdouble4;
+            double helpdouble9;
+            double diffm, diffn, helpdouble7, helpdouble6,
+            helpdouble5;
 
-            double AMom1, AMom2, AForce1, AForce2;
+            double AMom1, AForce1;
             DetermineInterSliceForces();
             AMom1 = DetermineMomentImbalance();
             AForce1 = DetermineForceImbalance();
@@ -245,8 +240,7 @@ namespace Quarovan.Stability.Calculation2
             helpdouble9 = ((helpdouble6 * AMom1) - (helpdouble7 * AForce1)) / helpdouble9;
             Result = (Math.Abs(helpdouble5) < 0.0001) && (Math.Abs(helpdouble9) < 0.0001);
             safety = safety / (1 - (safety * helpdouble5));
-            deltaDiff = delta - helpdouble9;
-            delta = deltaDiff;
+            delta = delta - helpdouble9;
             return Result;
         }
 
@@ -267,7 +261,7 @@ namespace Quarovan.Stability.Calculation2
         {
             for (int index = 0; index < slidingCurve.Slices.Count; index++)
             {
-                Slice currentSlice = (Slice)slidingCurve.Slices[index];
+                Slice currentSlice = slidingCurve.Slices[index];
                 if (currentSlice.ArcLength > 0)    //Vervallen van die slice zonder lengte
                 {
                     double HElement;
@@ -300,44 +294,44 @@ namespace Quarovan.Stability.Calculation2
 
         private double CalculateStabilityFactor(SlidingPlane spencerPlane)
         {
-            int num;
-            bool helpBool;
+            int iteration;
+            bool converged;
             //NOTES: Ordering of the points concerning the orientation.
-            bool helpOrientation = (slidingCurve.Slices[0].ZCenterTop < slidingCurve.Slices[slidingCurve.Slices.Count - 1].ZCenterTop);
+            bool reverseOrientation = (slidingCurve.Slices[0].ZCenterTop < slidingCurve.Slices[slidingCurve.Slices.Count - 1].ZCenterTop);
 
-            num = 0;
-            helpBool = false;
-            if (helpOrientation)
+            iteration = 0;
+            converged = false;
+            if (reverseOrientation)
             {
                 ReverseData();
             }
-            safety = 9999.999;
+            safety = Constants.CFMinStart;
 
             delta = 0;
             DetermineResultantMoment();
             ForceSolutionWithinRestraints();
-            while (!helpBool && num <= CMaxIterations)
+            while (!converged && iteration <= CMaxIterations)
             {
-                helpBool = IterateConstantResultantSlopes();
+                converged = IterateConstantResultantSlopes();
                 ForceSolutionWithinRestraints();
-                num++;
-                if ((!helpBool && num == CMaxIterations) || (safety < 0))
+                iteration++;
+                if ((!converged && iteration == CMaxIterations) || (safety < 0))
                 {
                     safety = double.MaxValue;
                     break;
                 }
             }
 
-            if (helpBool)
+            if (converged)
                 DetermineInterSliceForces();
 
             IsInterSliceForceOutsideSlice();
 
-            if (helpBool)
+            if (converged)
             {
                 GetShearForces();
             }
-            if (helpOrientation)
+            if (reverseOrientation)
             {
                 ReverseData();
             }
@@ -350,15 +344,15 @@ namespace Quarovan.Stability.Calculation2
         private GeometryPointString fillPlane(SlidingPlane slidingPlane)
         {
 
-            GeometryPointString slippane = new GeometryPointString();
+            GeometryPointString slipPlane = new GeometryPointString();
             for (int i = 0; i < slidingPlane.SpencerSlipPlane.Count; i++)
             {
                 GeometryPoint point = new GeometryPoint();
                 point.X = slidingPlane.SpencerSlipPlane[i].X;
                 point.Z = slidingPlane.SpencerSlipPlane[i].Y;
-                slippane.Points.Add(point);
+                slipPlane.Points.Add(point);
             }
-            return slippane;
+            return slipPlane;
         }
     }
 }
