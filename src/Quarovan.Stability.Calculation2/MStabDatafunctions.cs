@@ -801,7 +801,7 @@ namespace Quarovan.Stability.Calculation2
             bool retval;
             int i;
             bool Ready;
-            double DX, DY, RX, RY, AbsDX, AbsDY, Angle_Fi_1, Angle_Fi_2, DeltaAngle, AngleSum;
+            double DX, DY, AbsDX, AbsDY, Angle_Fi_1, Angle_Fi_2, DeltaAngle, AngleSum;
             int n;
             retval = false;
             n = APolynome.GetUpperBound(0) + 1;

@@ -519,7 +519,6 @@ namespace Quarovan.Stability.Calculation2
         {
             double result = 0.0;
             double bishop;
-            double shearStr = 0.0;
             double beta;
             double tanBeta;
 
