@@ -337,8 +337,8 @@ namespace Quarovan.Stability.Calculation2
             {
                 this.GammaWater = waternet.UnitWeight;
 
-                helpZFreaLeft = ((GeometryPointString)waternet.PhreaticLine).GetZAtX(helpLeftX);
-                helpZFreaRight = ((GeometryPointString)waternet.PhreaticLine).GetZAtX(helpRightX);
+                helpZFreaLeft = waternet.PhreaticLine.GetZAtX(helpLeftX);
+                helpZFreaRight = waternet.PhreaticLine.GetZAtX(helpRightX);
 
                 AreaBoundary extrapolation = GetAreaBoundaryValuesByExtrapolation(helpZFreaLeft, helpZFreaRight);
                 ZFreaLeft = extrapolation.LeftValue;
@@ -603,10 +603,8 @@ namespace Quarovan.Stability.Calculation2
         private bool isNotPresent(List<double> result, double aZCoor)
         {
             bool present = true;
-            double help;
-            foreach (object helpin in result)
+            foreach (double help in result)
             {
-                help = (double)helpin;
                 if (Math.Abs(aZCoor - help) <= 0.001)
                 {
                     present = false;

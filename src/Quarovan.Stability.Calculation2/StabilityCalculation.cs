@@ -36,7 +36,7 @@ namespace Quarovan.Stability.Calculation2
                 PreProcesStabilityCalculation preProcessStabilityCalculation = new PreProcesStabilityCalculation();
 
                 preProcessStabilityCalculation.SetSoilProfile2D(stabilityModel.SoilProfile);
-                preProcessStabilityCalculation.SetPreConsolidationStress(((SoilProfile)stabilityModel.SoilProfile).PreconsolidationStresses);
+                preProcessStabilityCalculation.SetPreConsolidationStress(stabilityModel.SoilProfile.PreconsolidationStresses);
                 preProcessStabilityCalculation.SetMultiplicationFactorOnCPhi(stabilityModel.MultiplicationFactorsCPhiForUpliftList);
                 preProcessStabilityCalculation.PreconsolidationStressModelFactor = stabilityModel.PreconsolidationStressModelFactor;
                 stabilityModel.UpdateAutomaticDefinitions();

@@ -46,7 +46,7 @@ namespace Quarovan.Stability.Calculation2
                 ZValue = (resultCurve != null) ? (resultCurve.SafetyFactor - 1) : double.NaN,
                 Calculated = resultCurve != null,
                 Curve = resultCurve,
-                Location = (Location)stabilityDikeLocationInfo.StabilityModel.Location,
+                Location = stabilityDikeLocationInfo.StabilityModel.Location,
                 Waternet = stabilityDikeLocationInfo.StabilityModel.GeotechnicsData.CurrentWaternet
             };
             result.Approved = (resultCurve != null && !double.IsNaN(resultCurve.SafetyFactor)) && (result.FactorOfSafety >= stabilityDikeLocationInfo.AllowedFailureProbability);
