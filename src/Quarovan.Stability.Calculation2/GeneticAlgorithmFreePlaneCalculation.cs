@@ -8,7 +8,7 @@ namespace Quarovan.Stability.Calculation2
 {
     public class GeneticAlgorithmFreePlaneCalculation : SlidingCurvesProcessor, IExtremeCalculation
     {
-        private System.Collections.Generic.List<SearchAlgorithm> calculationSequence = new System.Collections.Generic.List<SearchAlgorithm>();
+        private List<SearchAlgorithm> calculationSequence = new List<SearchAlgorithm>();
         private bool genCalculated = false;
         private GeneticAlgorithm geneticAlgorithm = new GeneticAlgorithm();
         private GeometryPointString innerSlipPlane;
@@ -192,7 +192,7 @@ namespace Quarovan.Stability.Calculation2
 
         private void ForceAscendingPositions(SlidingPlane spencerPlane, double[] genome)
         {
-            System.Collections.Generic.List<Point2D> points = spencerPlane.SpencerSlipPlane;
+            List<Point2D> points = spencerPlane.SpencerSlipPlane;
 
             int prevAscIndex = 0; // previous index of an ascending point
             int nextAscIndex = points.Count-1; // next index of an ascending point
@@ -271,9 +271,9 @@ namespace Quarovan.Stability.Calculation2
             }
             else
             {
-                double leftEndZ = innerPoint.Z;
-                double rightEndZ = outerPoint.Z;
-                point.Y = rightEndZ + parameter * (leftEndZ - rightEndZ);
+                double rightEndZ = innerPoint.Z;
+                double leftEndZ = outerPoint.Z;
+                point.Y = leftEndZ + parameter * (rightEndZ - leftEndZ);
             }
 
             return parameter;
@@ -284,9 +284,7 @@ namespace Quarovan.Stability.Calculation2
             int count = innerSlipPlane.Points.Count;
             SlidingPlane spencerPlane = new SlidingPlane();
 
-            double[] parameterValues = genome;
-
-            GeometryPoint surfPoint = SurfacePointsDetermination(innerSlipPlane.Points[0], outerSlipPlane.Points[0], parameterValues[0]);
+            GeometryPoint surfPoint = SurfacePointsDetermination(innerSlipPlane.Points[0], outerSlipPlane.Points[0], genome[0]);
 
             if (surfPoint != null)
             {
@@ -295,14 +293,14 @@ namespace Quarovan.Stability.Calculation2
 
             for (int index = 1; index < count - 1; index++)
             {
-                GeometryPoint iPoint = GetIntervalPoint(outerSlipPlane.Points[index], innerSlipPlane.Points[index], parameterValues[index]);
+                GeometryPoint iPoint = GetIntervalPoint(outerSlipPlane.Points[index], innerSlipPlane.Points[index], genome[index]);
                 if (iPoint != null)
                 {
                     spencerPlane.SpencerSlipPlane.Add(iPoint.GetPointXz());
                 }
             }
 
-            surfPoint = SurfacePointsDetermination(outerSlipPlane.Points[count - 1], innerSlipPlane.Points[count - 1], (1 - parameterValues[count - 1]));
+            surfPoint = SurfacePointsDetermination(outerSlipPlane.Points[count - 1], innerSlipPlane.Points[count - 1], (1 - genome[count - 1]));
             if (surfPoint != null)
             {
                 spencerPlane.SpencerSlipPlane.Add(surfPoint.GetPointXz());
