@@ -446,8 +446,7 @@ namespace Quarovan.Stability.Calculation2
             circle.Zcentre = this.zMidLeft;
             circle.Radius = circle.Zcentre - this.zTangent;
             result += this.WaterMomentOnVerticals(circle);
-            double add = this.WaterMomentOnCircleEnd(circle, true);
-            result += add;
+            result += this.WaterMomentOnCircleEnd(circle, true);
             return result;
         }
         double DrivingWaterMomentRight(SlidingDualCircle slidingCurve)
@@ -560,8 +559,7 @@ namespace Quarovan.Stability.Calculation2
             double massArmLeft = this.radLeft - (1.0 / 3.0) * (slidingCurve.Slices[slidingCurve.LeftNumber].TopRight.Y - slidingCurve.Slices[slidingCurve.LeftNumber].BottomRight.Y);
             double massArmRight = this.radRight - (1.0 / 3.0) * (slidingCurve.Slices[slidingCurve.RightNumber].TopLeft.Y - slidingCurve.Slices[slidingCurve.RightNumber].BottomLeft.Y);
             this.drivingMoment = totDrivingLeft / massArmLeft + totDrivingRight / massArmRight;
-            double horWareterFoce = this.DetermineHorizontalWaterForce(slidingCurve);
-            this.drivingMoment = this.drivingMoment + horWareterFoce;
+            this.drivingMoment = this.drivingMoment + this.DetermineHorizontalWaterForce(slidingCurve);
             if (Math.Abs(this.drivingMoment) < 1e-3)
             {
                 finish = true;
@@ -621,7 +619,7 @@ namespace Quarovan.Stability.Calculation2
                     {
                         finish = true;
                     }
-                    if (counter > 15)
+                    if (counter > Constants.CMaxIter)
                     {
                         finish = true;
                     }
@@ -638,10 +636,10 @@ namespace Quarovan.Stability.Calculation2
                 result = 1001.0;
                 LogManager.Add(new LogMessage(LogMessageType.Warning, this, "Driving moment too small"));
             }
-            else if (counter > 15)
+            else if (counter > Constants.CMaxIter)
             {
                 result = 1001.0;
-                LogManager.Add(new LogMessage(LogMessageType.Warning, this, "More than " + Convert.ToString(15) + " iterations"));
+                LogManager.Add(new LogMessage(LogMessageType.Warning, this, "More than " + Constants.CMaxIter + " iterations"));
             }
             else if (Math.Abs(this.resistingMom) < 1e-3 || factorFo < 1e-3)
             {
@@ -684,13 +682,11 @@ namespace Quarovan.Stability.Calculation2
         }
         double GetActiveRadius()
         {
-            double radius = Math.Abs(this.ZActiveCentre - this.ZTangent);
-            return radius;
+            return Math.Abs(this.ZActiveCentre - this.ZTangent);
         }
         double GetPassiveRadius()
         {
-            double radius = Math.Abs(this.ZPassiveCentre - this.ZTangent);
-            return radius;
+            return Math.Abs(this.ZPassiveCentre - this.ZTangent);
         }
     }
     
