@@ -292,7 +292,7 @@ namespace Quarovan.Stability.Calculation2
 
                 addCentrePoints(slidingCircle);
 
-                addPoinstAboveVanSlipPlane(slidingCircle);
+                addPointsAboveVanSlipPlane(slidingCircle);
 
                 DetermineUpliftIntersectionPointsWithLayers(slidingCircle);
 
@@ -377,8 +377,8 @@ namespace Quarovan.Stability.Calculation2
             }
             if (slidingCurve is SlidingDualCircle)
             {
-                var uplifSlidingCurveVan = (SlidingDualCircle) slidingCurve;
-                return DetermineUpliftBottompoint(uplifSlidingCurveVan, x);
+                var slidingDualCircle = (SlidingDualCircle) slidingCurve;
+                return DetermineUpliftBottompoint(slidingDualCircle, x);
             }
             if (slidingCurve is SlidingPlane)
             {
@@ -620,8 +620,8 @@ namespace Quarovan.Stability.Calculation2
             else
             {
                 Result = false;
-                var textDistance = double.MaxValue;
-                GeometryPoint intersectionAcitve = new GeometryPoint();
+                var minimumDistance = double.MaxValue;
+                GeometryPoint intersectionActive = new GeometryPoint();
                 GeometryPoint intersectionPassive = new GeometryPoint();
 
                 if (upliftVanSlidingCurve.ActiveCircle.X <= upliftVanSlidingCurve.PassiveCircle.X + 0.001)
@@ -630,17 +630,17 @@ namespace Quarovan.Stability.Calculation2
                     {
                         if (intersectionPointsActive[i].X < upliftVanSlidingCurve.ActiveCircle.X)
                         {
-                            if (Math.Abs(intersectionPointsActive[i].X - upliftVanSlidingCurve.ActiveCircle.X) < textDistance)
+                            if (Math.Abs(intersectionPointsActive[i].X - upliftVanSlidingCurve.ActiveCircle.X) < minimumDistance)
                             {
-                                intersectionAcitve = intersectionPointsActive[i];
-                                textDistance = Math.Abs(intersectionPointsActive[i].X - upliftVanSlidingCurve.ActiveCircle.X);
+                                intersectionActive = intersectionPointsActive[i];
+                                minimumDistance = Math.Abs(intersectionPointsActive[i].X - upliftVanSlidingCurve.ActiveCircle.X);
                             }
                             Result = true;
                         }
                     }
-                    upliftVanSlidingCurve.LeftPoint = new GeometryPoint(intersectionAcitve.X, 0, intersectionAcitve.Z);
+                    upliftVanSlidingCurve.LeftPoint = new GeometryPoint(intersectionActive.X, 0, intersectionActive.Z);
 
-                    textDistance = double.MaxValue;
+                    minimumDistance = double.MaxValue;
                     if (Result)
                         {
                             Result = false;
@@ -650,10 +650,10 @@ namespace Quarovan.Stability.Calculation2
                             {
                                 if (intersectionPointsPassive[i].X > upliftVanSlidingCurve.PassiveCircle.X)
                                 {
-                                    if (Math.Abs(intersectionPointsPassive[i].X - upliftVanSlidingCurve.PassiveCircle.X) < textDistance)
+                                    if (Math.Abs(intersectionPointsPassive[i].X - upliftVanSlidingCurve.PassiveCircle.X) < minimumDistance)
                                     {
                                         intersectionPassive = intersectionPointsPassive[i];
-                                        textDistance = Math.Abs(intersectionPointsPassive[i].X - upliftVanSlidingCurve.PassiveCircle.X);
+                                        minimumDistance = Math.Abs(intersectionPointsPassive[i].X - upliftVanSlidingCurve.PassiveCircle.X);
                                     }
                                     Result = true;
                                 }
@@ -669,10 +669,10 @@ namespace Quarovan.Stability.Calculation2
                 {
                     if (intersectionPointsPassive[i].X < upliftVanSlidingCurve.PassiveCircle.X)
                     {
-                        if (Math.Abs(intersectionPointsPassive[i].X - upliftVanSlidingCurve.PassiveCircle.X) < textDistance)
+                        if (Math.Abs(intersectionPointsPassive[i].X - upliftVanSlidingCurve.PassiveCircle.X) < minimumDistance)
                         {
                             intersectionPassive = intersectionPointsPassive[i];
-                            textDistance =
+                            minimumDistance =
                                 Math.Abs(
                                     intersectionPointsPassive[i].X - upliftVanSlidingCurve.PassiveCircle.X);
                         }
@@ -681,7 +681,7 @@ namespace Quarovan.Stability.Calculation2
                 }
                 upliftVanSlidingCurve.LeftPoint = new GeometryPoint(intersectionPassive.X, 0, intersectionPassive.Z);
 
-                textDistance = double.MaxValue;
+                minimumDistance = double.MaxValue;
                 if (Result)
                     {
                         Result = false;
@@ -692,10 +692,10 @@ namespace Quarovan.Stability.Calculation2
                             if (intersectionPointsActive[i].X > upliftVanSlidingCurve.ActiveCircle.X)
                             {
                                 if ((Math.Abs(intersectionPointsActive[i].X -
-                                             upliftVanSlidingCurve.PassiveCircle.X)) < textDistance)
+                                             upliftVanSlidingCurve.PassiveCircle.X)) < minimumDistance)
                                 {
-                                    intersectionAcitve = intersectionPointsActive[i];
-                                    textDistance =
+                                    intersectionActive = intersectionPointsActive[i];
+                                    minimumDistance =
                                         Math.Abs(
                                             intersectionPointsActive[i].X -
                                             upliftVanSlidingCurve.PassiveCircle.X);
@@ -703,7 +703,7 @@ namespace Quarovan.Stability.Calculation2
                                 Result = true;
                             }
                         }
-                        upliftVanSlidingCurve.RightPoint = new GeometryPoint(intersectionAcitve.X, 0, intersectionAcitve.Z);
+                        upliftVanSlidingCurve.RightPoint = new GeometryPoint(intersectionActive.X, 0, intersectionActive.Z);
                     }
                 }
 
@@ -781,7 +781,7 @@ namespace Quarovan.Stability.Calculation2
         /// <summary>
         /// Changingpoints are points made by the surface geometry and sigma tables
         /// </summary>
-        private void addPoinstAboveVanSlipPlane(SlidingDualCircle slidingCircle)
+        private void addPointsAboveVanSlipPlane(SlidingDualCircle slidingCircle)
         {
             double maxRadiusLeft = slidingCircle.ActiveCircle.Y - slidingCircle.TangentLine;
             double maxRadiusRight = slidingCircle.PassiveCircle.Y - slidingCircle.TangentLine;
@@ -1096,28 +1096,28 @@ namespace Quarovan.Stability.Calculation2
             // kijken of er nog waterlijnen in de geometrie binnenkomen
             foreach (HeadLine headLine in waternet.HeadLineList)
             {
-                further = ((headLine).GetMinX() > x_im2 + rad_i2);
+                further = (headLine.GetMinX() > x_im2 + rad_i2);
 
 
                 if (!further)
                 {
-                    further = ((headLine).GetMaxX() < x_im - rad_i);
+                    further = (headLine.GetMaxX() < x_im - rad_i);
                 }
                 if (!further)
                 {
-                    further = ((headLine).GetMaxZ() < slidingCircle.TangentLine);
+                    further = (headLine.GetMaxZ() < slidingCircle.TangentLine);
                 }
 
                 if (!further)
                 {
-                    for (i = 1; i < (headLine).Points.Count; i++)
+                    for (i = 1; i < headLine.Points.Count; i++)
                     {
                         // Circle - line interesection
 
-                        x_i_old = (headLine).Points[i - 1].X;
-                        z_i_old = (headLine).Points[i - 1].Z;
-                        x_i_new = (headLine).Points[i].X;
-                        z_i_new = (headLine).Points[i].Z;
+                        x_i_old = headLine.Points[i - 1].X;
+                        z_i_old = headLine.Points[i - 1].Z;
+                        x_i_new = headLine.Points[i].X;
+                        z_i_new = headLine.Points[i].Z;
                         MStabDatafunctions.Intersect_Circle_line(x_im, z_im, rad_i, x_i_old, x_i_new, z_i_old, z_i_new,
                                                                  ref pCross, ref px1, ref pz1, ref px2, ref pz2);
                         if (pCross > 0 && px1 < x_im)
