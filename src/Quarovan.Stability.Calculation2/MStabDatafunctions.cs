@@ -59,9 +59,9 @@ namespace Quarovan.Stability.Calculation2
              if (Argm <= 0 | Argm >= 1)
              {
                       if (Argm <= 0)
-                         V = -1.7E+308 ;
+                         V = -Constants.CMaxDouble ;
                  if (Argm >= 1)
-                     V = 1.7E+308;
+                     V = Constants.CMaxDouble;
        }
        else
            {
@@ -126,11 +126,9 @@ namespace Quarovan.Stability.Calculation2
             TPoints endPoint,
             GeometryPointString surfaceLine)
         {
-            double dist = startPoint.XCoor < endPoint.XCoor ?
+            return startPoint.XCoor < endPoint.XCoor ?
                 GetDistanceOnBoundary(startPoint, endPoint, surfaceLine) :
                 -GetDistanceOnBoundary(startPoint, endPoint, surfaceLine);
-
-            return dist;
         }
 
         /// <summary>
@@ -494,13 +492,10 @@ namespace Quarovan.Stability.Calculation2
 
         public static double Distance2D(double X1, double Y1, double X2, double Y2)
         {
-            double d;
             var dx = X1 - X2;
             var dy = Y1 - Y2;
-            
-            d = Math.Sqrt(dx * dx + dy * dy);
 
-            return d;
+            return Math.Sqrt(dx * dx + dy * dy);
         }
 
         public static double DistanceToLine(double XS, double YS, double X1, double Y1, double X2, double Y2)
@@ -757,18 +752,18 @@ namespace Quarovan.Stability.Calculation2
         public static double ZAtXOnCircle(double Ax, double Axmid, double AZmid, double ARadius)
         {
             double tZ;
-            double pow;
+            double dx;
             try
             {
-                pow = Axmid - Ax;
-                var nasqr = (ARadius * ARadius) - (pow * pow);
-                if (nasqr <= 0.000001)
+                dx = Axmid - Ax;
+                var dzSquared = (ARadius * ARadius) - (dx * dx);
+                if (dzSquared <= 0.000001)
                 {
                     tZ = AZmid;
                 }
                 else
                 {
-                    tZ = AZmid - Math.Sqrt(nasqr);
+                    tZ = AZmid - Math.Sqrt(dzSquared);
                 }
             }
             catch
@@ -811,8 +806,8 @@ namespace Quarovan.Stability.Calculation2
                 DY = APolynome[0].Y - AY;
                 AbsDX = Math.Abs(DX);
                 AbsDY = Math.Abs(DY);
-                if (AbsDX < Convert.ToDouble(0.00000000000000000001) &&
-                    AbsDY < Convert.ToDouble(0.00000000000000000001))
+                if (AbsDX < 0.00000000000000000001 &&
+                    AbsDY < 0.00000000000000000001)
                 {
                     retval = true;
                 }
@@ -827,8 +822,8 @@ namespace Quarovan.Stability.Calculation2
                         DY = APolynome[i].Y - AY;
                         AbsDX = Math.Abs(DX);
                         AbsDY = Math.Abs(DY);
-                        if (AbsDX < Convert.ToDouble(0.00000000000000000001) &&
-                            AbsDY < Convert.ToDouble(0.00000000000000000001))
+                        if (AbsDX < 0.00000000000000000001 &&
+                            AbsDY < 0.00000000000000000001)
                         {
                             retval = true;
                             Ready = true;
