@@ -395,7 +395,7 @@ namespace Quarovan.Stability.Calculation2
             get { return preStressType; }
             set { preStressType = value; }
         }
-        public ShearStrengthModel ShearStrenghModel { get; set; }
+        public ShearStrengthModel ShearStrengthModel { get; set; }
 
         /// <summary>
         /// Area above
@@ -454,9 +454,9 @@ namespace Quarovan.Stability.Calculation2
 
             PreloadStress = interTopLeft * topLeftPoint.PreLoadStress + interTopRight * topRightPoint.PreLoadStress +
                             interBottomLeft * bottomLeftPoint.PreLoadStress + interBottomRight * bottomRightPoint.PreLoadStress;
-            if (ShearStrenghModel == ShearStrengthModel.ConstantPreOverburdenPressure)
+            if (ShearStrengthModel == ShearStrengthModel.ConstantPreOverburdenPressure)
                 Su = DetermineUndrainedShearStrengthValueFromPop();
-            if (ShearStrenghModel == ShearStrengthModel.SuTable)
+            if (ShearStrengthModel == ShearStrengthModel.SuTable)
             {
                 double value1 = BottomLayerArea.BottomRightPoint.SuMeasured * horizontalInterpolationFactor + BottomLayerArea.BottomLeftPoint.SuMeasured * (1 - horizontalInterpolationFactor);
                 double coord1 = BottomLayerArea.BottomRightPoint.ZCoordinate * horizontalInterpolationFactor + BottomLayerArea.BottomLeftPoint.ZCoordinate* (1 - horizontalInterpolationFactor);
@@ -470,8 +470,7 @@ namespace Quarovan.Stability.Calculation2
 
         public double DeterminePopFromPreconsolidationStress(double preconsolidationStress)
         {
-            var effectiveStress = EffectiveStress;
-            return Math.Max(0.0, preconsolidationStress - effectiveStress);
+            return Math.Max(0.0, preconsolidationStress - EffectiveStress);
         }
 
         public double PorePressureTop()
@@ -494,20 +493,20 @@ namespace Quarovan.Stability.Calculation2
         }
         public double PorePressureBottom()
         {
-            double deltaP_TL_PN = BottomLeftPoint.AanpasPore +
+            double deltaP_BL_PN = BottomLeftPoint.AanpasPore +
                                   horizontalInterpolationFactor *
                                   (BottomRightPoint.AanpasPore - BottomLeftPoint.AanpasPore);
-            double PN_lijn_TL = BottomLeftPoint.PnLinePore +
+            double PN_lijn_BL = BottomLeftPoint.PnLinePore +
                                 horizontalInterpolationFactor *
                                 (BottomRightPoint.PnLinePore - BottomLeftPoint.PnLinePore);
 
-            double deltaP_TL_DegreeOfConsolidationDueToLoad =
+            double deltaP_BL_DegreeOfConsolidationDueToLoad =
                 BottomLeftPoint.PorePressureDueToDegreeofConsolidationLoad +
                 horizontalInterpolationFactor *
                 (BottomRightPoint.PorePressureDueToDegreeofConsolidationLoad -
                  BottomLeftPoint.PorePressureDueToDegreeofConsolidationLoad);
 
-            return deltaP_TL_PN + PN_lijn_TL + deltaP_TL_DegreeOfConsolidationDueToLoad;
+            return deltaP_BL_PN + PN_lijn_BL + deltaP_BL_DegreeOfConsolidationDueToLoad;
         }
         /// <summary>
         /// PorePressureAtZ.
@@ -523,7 +522,7 @@ namespace Quarovan.Stability.Calculation2
             double zBottom = ZCoordinateBottom();
             if (zTop == zBottom)
             {
-                return porePressureTop + 0.0;
+                return porePressureTop;
             }
             return porePressureTop + (aZ - zTop)/(zBottom - zTop)*(porePressureBottom - porePressureTop);
         }
@@ -576,8 +575,7 @@ namespace Quarovan.Stability.Calculation2
             double effectiveStress = EffectiveStress;
             effectiveStress = Math.Max(0.000001, effectiveStress);
             pGrens = effectiveStress * AOCR;
-            double su = effectiveStress*soil.RatioCuPc*Math.Pow(AOCR, soil.StrengthIncreaseExponent);
-            return su;
+            return effectiveStress*soil.RatioCuPc*Math.Pow(AOCR, soil.StrengthIncreaseExponent);
         }
 
         /// <summary>

@@ -535,7 +535,7 @@ namespace Quarovan.Stability.Calculation2
 
                     helpArea.Phi = helpArea.Soil.FrictionAngle;
                     helpArea.Cohesion = helpArea.Soil.Cohesion;
-                    helpArea.ShearStrenghModel = helpArea.Soil.ShearStrengthModel;
+                    helpArea.ShearStrengthModel = helpArea.Soil.ShearStrengthModel;
                     AreaBoundary helpTopBoundary = this.GetAreaBoundaryValuesByExtrapolation(helpArea.HelpZTopLeft, helpArea.HelpZTopRight);
                     AreaBoundary helpBottomBoundary = this.GetAreaBoundaryValuesByExtrapolation(helpArea.HelpZBottomLeft, helpArea.HelpZBottomRight);
 
@@ -1042,8 +1042,7 @@ namespace Quarovan.Stability.Calculation2
         /// <returns> </returns>
         private double GetXAtTwoThird()
         {
-            double x2 = XLeft + ((XRight - XLeft) * 2 / 3);
-            return x2;
+            return XLeft + ((XRight - XLeft) * 2 / 3);
         }
 
         /// <summary>
@@ -1052,8 +1051,7 @@ namespace Quarovan.Stability.Calculation2
         /// <returns> </returns>
         private double GetXAtOneThird()
         {
-            double x1 = XLeft + (XRight - XLeft) / 3;
-            return x1;
+            return XLeft + (XRight - XLeft) / 3;
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace Quarovan.Stability.Calculation2
                 double a = (aLeft - interpolationArea.MultiplicationFactorCPhiRight) / (xUpperCenter - xLowerCenter);
                 double multiplicationFactor = a * (slice.XCenter - xUpperCenter) + aLeft;
 
-                switch (interpolationArea.ShearStrenghModel)
+                switch (interpolationArea.ShearStrengthModel)
                 {
                     case ShearStrengthModel.MohrCoulomb:
                         slice.Cohesion = interpolationArea.Cohesion * multiplicationFactor;
