@@ -661,7 +661,7 @@ namespace Quarovan.Stability.Calculation2
                 }
             }
 
-            result.Add(profile1d.Layers[profile1d.LayerCount - 1].BottomLevel - 1000.00);
+            result.Add(profile1d.Layers[profile1d.LayerCount - 1].BottomLevel - Constants.CGeometryExtension);
             result.Sort();
             result.Reverse();
             return result;

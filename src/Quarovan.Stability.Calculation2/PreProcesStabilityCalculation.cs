@@ -312,7 +312,7 @@ namespace Quarovan.Stability.Calculation2
             {
                 InterpolationColumn newExtendedColumnLeft = new InterpolationColumn(interpolationColumns[0]);
                 newExtendedColumnLeft.XRight = interpolationColumns[0].XLeft;
-                newExtendedColumnLeft.XLeft = newExtendedColumnLeft.XRight - 1000;
+                newExtendedColumnLeft.XLeft = newExtendedColumnLeft.XRight - Constants.CGeometryExtension;
 
                 for (int j = 0; j < newExtendedColumnLeft.Areas.Count; j++)
                 {
@@ -331,8 +331,8 @@ namespace Quarovan.Stability.Calculation2
             if (interpolationColumns.Count > 0)
             {
                 InterpolationColumn newExtendedColumnRight = new InterpolationColumn(interpolationColumns[interpolationColumns.Count - 1]);
-                newExtendedColumnRight.XRight = interpolationColumns[interpolationColumns.Count - 1].XRight + 1000;
-                newExtendedColumnRight.XLeft = newExtendedColumnRight.XRight - 1000;
+                newExtendedColumnRight.XRight = interpolationColumns[interpolationColumns.Count - 1].XRight + Constants.CGeometryExtension;
+                newExtendedColumnRight.XLeft = newExtendedColumnRight.XRight - Constants.CGeometryExtension;
 
                 for (int j = 0; j < newExtendedColumnRight.Areas.Count; j++)
                 {
@@ -422,8 +422,7 @@ namespace Quarovan.Stability.Calculation2
         public InterpolationArea GetAreaAtXZ(double xCoor, double zCoor)
         {
             InterpolationColumn searchcol = GetColumnAtX(xCoor);
-            InterpolationArea searchAr = searchcol.getArea(zCoor);
-            return searchAr;
+            return searchcol.getArea(zCoor);
         }
 
         /// <summary>
@@ -912,7 +911,7 @@ namespace Quarovan.Stability.Calculation2
                 }
                 else
                 {
-                    LogMessage message = new LogMessage(LogMessageType.Information, this, string.Format(LocalizationManager.GetTranslatedText(typeof(PreProcesStabilityCalculation), "NotAbleToFindInWhichAreaTheFollowingPreconsolidationStressPointIsSituated")) + ": X = " + preconStress.X + ", Z = " + preconStress.Z);
+                    LogMessage message = new LogMessage(LogMessageType.Information, this, LocalizationManager.GetTranslatedText(typeof(PreProcesStabilityCalculation), "NotAbleToFindInWhichAreaTheFollowingPreconsolidationStressPointIsSituated") + ": X = " + preconStress.X + ", Z = " + preconStress.Z);
                     if (LogManager.Messages.All(m => m.Message != message.Message))
                     {
                         LogManager.Add(message);
