@@ -119,7 +119,7 @@ namespace Quarovan.Stability.Calculation2.Levenberg
 						Matrix [pivotRow] [column] = Matrix [k] [column];
 						Matrix [k] [column] = temp;
 					}
-					determinant = 0.0 - determinant;
+					determinant = -determinant;
 					scaling [pivotRow] = scaling [k];
 				}
 				FIndex [k] = pivotRow;
@@ -146,7 +146,7 @@ namespace Quarovan.Stability.Calculation2.Levenberg
 			BackSubstitution (Vector);
 			double[] residuals = new double[RowCount];
 			for (int i = 0; i < RowCount; i++) {
-				double residual = 0.0 - ASource.Vector [i];
+				double residual = -ASource.Vector [i];
 				for (int j = 0; j < ColumnCount; j++) {
 					residual += ASource.Matrix [i] [j] * Vector [j];
 				}
@@ -242,9 +242,9 @@ namespace Quarovan.Stability.Calculation2.Levenberg
 			int columnCount = ColumnCount;
 			for (int i = 0; i < rowCount; i++) {
 				for (int j = 0; j < columnCount; j++) {
-					Matrix [i] [j] = default(double);
+					Matrix [i] [j] = 0.0;
 				}
-				Vector [i] = default(double);
+				Vector [i] = 0.0;
 			}
 		}
 
