@@ -101,8 +101,8 @@ namespace Quarovan.Stability.Calculation2
             //Determine moment from the vertical sides and the top lines of the soil columns
             for (i = 0; i < slidingCircle.Slices.Count; i++)
             {
-                if (Math.Abs(slidingCircle.Slices[i].VPoreOnSurface - 0.0)  > 0.001 ||
-                      Math.Abs(slidingCircle.Slices[i].HPoreOnSurface - 0.0) > 0.001)
+                if (Math.Abs(slidingCircle.Slices[i].VPoreOnSurface)  > 0.001 ||
+                      Math.Abs(slidingCircle.Slices[i].HPoreOnSurface) > 0.001)
                 {
                     dx = slidingCircle.Slices[i].XCenter - slidingCircle.Center.X;
                     dy = slidingCircle.Center.Y - slidingCircle.Slices[i].ZCenterTop;

@@ -98,8 +98,8 @@ namespace Quarovan.Stability.Calculation2
 
                 if (stabilityModel.MinimumSafetyCurve == null && stabilityModel.ResultSlidingCurve.SafetyFactor == Double.MaxValue)
                 {
-                    LogMessage logMesage = new LogMessage(LogMessageType.Error, this, LocalizationManager.GetTranslatedText(this, "NoValidSlipCircles"));
-                    LogManager.Add(logMesage);
+                    LogMessage logMessage = new LogMessage(LogMessageType.Error, this, LocalizationManager.GetTranslatedText(this, "NoValidSlipCircles"));
+                    LogManager.Add(logMessage);
                     return CalculationResult.Error;
                 }
                 else

@@ -1,5 +1,3 @@
-using Quarovan.Stability;
-
 namespace Quarovan.Stability
 {
     public interface ISlidingCurveValidator
