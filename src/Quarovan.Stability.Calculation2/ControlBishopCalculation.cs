@@ -32,7 +32,7 @@ namespace Quarovan.Stability.Calculation2
             this.slipCircleFixedPoint = slipCircle.SlipCircleFixedPoint;
         }
 
-        public void DoGridCalCalculation()
+        public void DoGridCalculation()
         {
             for (int i = 0; i < this.calculationgrid.XIntervalNumber + 1; i++)
             { // We lopen over de X (tel de delta's op)
@@ -236,7 +236,7 @@ namespace Quarovan.Stability.Calculation2
         {
             this.PutGridparametersIntoLocal();
             this.DetermineLoopParameters();
-            this.DoGridCalCalculation();
+            this.DoGridCalculation();
             int gridMoveCnt = 0;
             if (this.gridMove == true)
             {
@@ -244,7 +244,7 @@ namespace Quarovan.Stability.Calculation2
                 {
                     gridMoveCnt++;
                     this.ShiftBoundaries();
-                    this.DoGridCalCalculation();
+                    this.DoGridCalculation();
                 }
             }
         }

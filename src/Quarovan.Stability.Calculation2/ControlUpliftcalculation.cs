@@ -48,7 +48,7 @@ namespace Quarovan.Stability.Calculation2
         {
         }
 
-        public void DoGridCalCalculation()
+        public void DoGridCalculation()
         {
             for (int i = 0; i < leftGridActive.XIntervalNumber + 1; i++)
             {
@@ -463,7 +463,7 @@ namespace Quarovan.Stability.Calculation2
         {  
             putGridparametersIntoLocal();
             determineLoopParameters();
-            DoGridCalCalculation();
+            DoGridCalculation();
 
             // Try moving grid around minimum
             numberOfMoves = 0;
@@ -471,7 +471,7 @@ namespace Quarovan.Stability.Calculation2
             {
                 while (numberOfMoves < maxGridMoves && IsMinimumOnBoundary())
                 {
-                    DoGridCalCalculation();
+                    DoGridCalculation();
                     numberOfMoves++;
                 }
             }

@@ -54,7 +54,7 @@ namespace Quarovan.Stability.Calculation2
         {
             //In dit geval moeten de Cohesie(s) geupdatet worden in alle Slices.
             calculation.FillSlices(slidingCurve);
-            slidingCurve.UpdateCohesioniInSlices(newCohesion, cohesionList);
+            slidingCurve.UpdateCohesionInSlices(newCohesion, cohesionList);
             slidingCurve.UpdatePhiInSlices(newPhi, phiList);
             return calculation.GetSafetyFactor(slidingCurve);
         }

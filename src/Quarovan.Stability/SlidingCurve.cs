@@ -25,7 +25,7 @@ namespace Quarovan.Stability
         {
         }
 
-        public void UpdateCohesioniInSlices(double newCohesion, List<int> cohesionList)
+        public void UpdateCohesionInSlices(double newCohesion, List<int> cohesionList)
         {
             foreach (int index in cohesionList)
             {
