@@ -36,7 +36,7 @@ namespace Quarovan.Stability.Calculation2
         private GeometryPoint bottomGridRight = new GeometryPoint();
         private GeometryPoint bottomGridRightPassive = new GeometryPoint();
         private bool isAutomatic = true;
-        private double tangentheigth;
+        private double tangentHeight;
         private System.Collections.Generic.List<double> tangentLevels = new System.Collections.Generic.List<double>();
         private double topTangent;
         private GeometryPoint topGridLeft = new GeometryPoint();
@@ -165,7 +165,7 @@ namespace Quarovan.Stability.Calculation2
 
             topTangent = slipCircleTangentLine.TangentLineZTop;
             bottomTangent = slipCircleTangentLine.TangentLineZBottom;
-            tangentheigth = topTangent - bottomTangent;
+            tangentHeight = topTangent - bottomTangent;
         }
 
         private void determineLoopParameters()
@@ -396,8 +396,8 @@ namespace Quarovan.Stability.Calculation2
             if (!isAutomatic)
             {
                 bottomTangent = topTangent - deltaTangent;
-                topTangent = bottomTangent + tangentheigth;
-                tangentLevels = tangentLevels.ConvertAll(level => level + tangentheigth - deltaTangent);
+                topTangent = bottomTangent + tangentHeight;
+                tangentLevels = tangentLevels.ConvertAll(level => level + tangentHeight - deltaTangent);
             }
         }
 
@@ -406,8 +406,8 @@ namespace Quarovan.Stability.Calculation2
             if (!isAutomatic)
             {
                 topTangent = bottomTangent + deltaTangent;
-                bottomTangent = topTangent - tangentheigth;
-                tangentLevels = tangentLevels.ConvertAll(level => level - tangentheigth + deltaTangent);
+                bottomTangent = topTangent - tangentHeight;
+                tangentLevels = tangentLevels.ConvertAll(level => level - tangentHeight + deltaTangent);
             }
         }
 

@@ -897,7 +897,7 @@ namespace Quarovan.Stability.Calculation2
 
                     XIntersect.Clear();
                     ZIntersect.Clear();
-                    IntersectLineSoileArea(ASoilLayers[i - 1], prXstart, prZstart, prXEnd, prZEnd, XIntersect, ZIntersect);
+                    IntersectLineSoilArea(ASoilLayers[i - 1], prXstart, prZstart, prXEnd, prZEnd, XIntersect, ZIntersect);
                     if (XIntersect.Count % 2 == 1)
                     {
                         LIntersectLayers.Add(i - 1);
@@ -999,7 +999,7 @@ namespace Quarovan.Stability.Calculation2
         /// <summary>
         /// Calculates the intersection points between a line and the outer loop of a soil area.
         /// </summary>
-        public static void IntersectLineSoileArea(SoilLayer2D ASoilLayer,
+        public static void IntersectLineSoilArea(SoilLayer2D ASoilLayer,
             double XStart, double ZStart, double XEnd, double ZEnd, List<double> XIntersect, List<double> ZIntersect)
         {
             double xs = 0.0;
@@ -1023,7 +1023,7 @@ namespace Quarovan.Stability.Calculation2
         /// Calculates intersection points between line and soil areas, the 
         /// intersection points are sorted by increasing x coordinates
         /// </summary>
-        public static void IntersectLineSoileAreas(List<SoilLayer2D> ASoilLayers,
+        public static void IntersectLineSoilAreas(List<SoilLayer2D> ASoilLayers,
             double XStart, double ZStart, double XEnd, double ZEnd, List<double> XIntersect, List<double> ZIntersect)
         {
             int AmtOfSoilLayers = 0;
@@ -1034,7 +1034,7 @@ namespace Quarovan.Stability.Calculation2
               {
                 XTempIntersect.Clear();
                 ZTempIntersect.Clear();
-                IntersectLineSoileArea(ASoilLayers[i-1], XStart, ZStart, XEnd, ZEnd, XTempIntersect, ZTempIntersect);
+                IntersectLineSoilArea(ASoilLayers[i-1], XStart, ZStart, XEnd, ZEnd, XTempIntersect, ZTempIntersect);
                     if (XTempIntersect.Count > 0 )
                     {
                         for (int ip = 0; ip < XTempIntersect.Count; ip++)
@@ -1069,7 +1069,7 @@ namespace Quarovan.Stability.Calculation2
             return retval;
         }
 
-        public static void FindIntersectionsWithWateline(double AXCoor, TPoints[] AWaterline,
+        public static void FindIntersectionsWithWaterline(double AXCoor, TPoints[] AWaterline,
             ref int ANIntersections, ref double[] ZCoors)
         {
 
